@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class CollectableComponentBehavior : CollectableItemBehavior
+{
+    public CollectableComponentBehavior() : base(PropPrototypeId.CollectableComponent)
+    {
+    }
+}

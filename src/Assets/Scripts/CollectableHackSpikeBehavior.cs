@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class CollectableHackSpikeBehavior : CollectableItemBehavior
+{
+    public CollectableHackSpikeBehavior() : base(PropPrototypeId.CollectableHackSpike)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class CollectablePowerCellBehavior : CollectableItemBehavior
+{
+    public CollectablePowerCellBehavior() : base(PropPrototypeId.CollectablePowerCell)
+    {
+    }
+}

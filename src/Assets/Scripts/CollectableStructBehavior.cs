@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class CollectableStructBehavior : CollectableItemBehavior
+{
+    public CollectableStructBehavior() : base(PropPrototypeId.CollectableStruct)
+    {
+    }
+}

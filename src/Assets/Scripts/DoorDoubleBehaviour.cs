@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class DoorDoubleBehaviour : InputDoorBehaviour
+{
+    public DoorDoubleBehaviour() : base(PropPrototypeId.DoorDouble)
+    {
+    }
+}

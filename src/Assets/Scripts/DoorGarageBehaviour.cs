@@ -1,0 +1,6 @@
+public class DoorGarageBehaviour : InputDoorBehaviour
+{
+    public DoorGarageBehaviour() : base(PropPrototypeId.DoorGarage)
+    {
+    }
+}

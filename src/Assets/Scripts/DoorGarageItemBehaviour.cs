@@ -1,0 +1,8 @@
+public class DoorGarageItemBehaviour : DoorBehaviour
+{
+    public ItemSocket openSocket;
+
+    public DoorGarageItemBehaviour() : base(PropPrototypeId.DoorGarageItem)
+    {
+    }
+}

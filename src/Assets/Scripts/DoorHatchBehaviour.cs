@@ -1,0 +1,8 @@
+public class DoorHatchBehaviour : DoorBehaviour
+{
+    public ItemSocket openSocket;
+
+    public DoorHatchBehaviour() : base(PropPrototypeId.DoorHatch)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+public class DoorMaintBehaviour : DoorBehaviour
+{
+    public ItemSocket openSocket;
+
+    public DoorMaintBehaviour() : base(PropPrototypeId.DoorMaint)
+    {
+    }
+}

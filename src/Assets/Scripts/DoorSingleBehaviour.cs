@@ -1,0 +1,6 @@
+public class DoorSingleBehaviour : InputDoorBehaviour
+{
+    public DoorSingleBehaviour() : base(PropPrototypeId.DoorSingle)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+public class DoorSingleItemBehaviour : DoorBehaviour
+{
+    public ItemSocket openSocket;
+
+    public DoorSingleItemBehaviour() : base(PropPrototypeId.DoorSingleItem)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class LootablePanelBehavior : RefreshableLootBehavior
+{
+    public LootablePanelBehavior() : base(PropPrototypeId.LootablePanel)
+    {
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Runtime.InteropServices;
+
+public class ReassemblyBuffer
+{
+    public class ReassembledPacketData
+    {
+        public byte[] data;
+        public uint packetIndex;
+    }
+
+    uint currentPacketIndex;
+    PacketChunk[] parts;
+
+    // returns a 'reassembled packet' if it is complete, or nothing if it is not
+    public ReassembledPacketData tryPopReassembled()
+    {
+        if (parts == null) return null;
+        int totalSize = 0;
+        foreach (var v in parts)
+        {
+            if (v == null) return null; // packet has not finished arriving
+            totalSize += v.length - Marshal.SizeOf<PacketChunkHeader>();
+        }
+
+        byte[] arr = new byte[totalSize];
+
+        int currIdx = 0;
+        
+        // reassemble the packet
+        foreach (var r in parts)
+        {
+            // copy the chunk into our buffer
+            Span<byte> allBytes = r.bytes.Slice(Marshal.SizeOf<PacketChunkHeader>());
+            Span<byte> targetBuffer = new Span<byte>(arr, currIdx, allBytes.Length);
+            allBytes.CopyTo(targetBuffer);
+
+            currIdx += allBytes.Length;
+        }
+
+        // reset
+        parts = null;
+
+        ReassembledPacketData packetData = new ReassembledPacketData {
+            data = arr,
+            packetIndex = currentPacketIndex
+        };
+
+        return packetData;
+    }
+
+}

@@ -1,0 +1,6 @@
+public class OverheadLockerBehavior : RefreshableLootBehavior
+{
+    public OverheadLockerBehavior() : base(PropPrototypeId.OverheadLocker)
+    {
+    }
+}

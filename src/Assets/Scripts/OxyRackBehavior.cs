@@ -1,0 +1,6 @@
+public class OxyRackBehavior : RefreshableLootBehavior
+{
+    public OxyRackBehavior() : base(PropPrototypeId.OxyRack)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PipeBodySelectionRedirect : MonoBehaviour
+{
+    public PipeBody redirectTo;
+
+}

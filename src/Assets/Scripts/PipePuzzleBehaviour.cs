@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class PipePuzzleBehaviour : PropBehaviour
+{
+    public PipePuzzleBehaviour() : base(PropPrototypeId.PipePuzzle)
+    {
+    }
+}

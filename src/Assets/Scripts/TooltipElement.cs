@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+/// <summary>
+/// Tooltip element.
+/// </summary>
+public class TooltipElement : VisualElement {
+}

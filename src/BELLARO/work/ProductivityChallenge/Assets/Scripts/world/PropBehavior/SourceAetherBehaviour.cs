@@ -1,0 +1,4 @@
+public class SourceAetherBehaviour : PropBehaviour {
+    public SourceAetherBehaviour() : base(PropPrototypeId.SourceAether) {
+    }
+}

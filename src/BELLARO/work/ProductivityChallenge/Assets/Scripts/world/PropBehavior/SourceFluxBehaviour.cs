@@ -1,0 +1,4 @@
+public class SourceFluxBehaviour : PropBehaviour {
+    public SourceFluxBehaviour() : base(PropPrototypeId.SourceFlux) {
+    }
+}

@@ -1,0 +1,4 @@
+public class SourceMatterBehaviour : PropBehaviour {
+    public SourceMatterBehaviour() : base(PropPrototypeId.SourceMatter) {
+    }
+}

@@ -1,0 +1,4 @@
+public class SourceSparkBehaviour : PropBehaviour {
+    public SourceSparkBehaviour() : base(PropPrototypeId.SourceSpark) {
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using DG.Tweening;
+
+public class ParticleColorIndicator : BaseIndicator
+{
+    public ParticleSystem system;
+    public Color onColor = Color.red;
+    private Color _offColor;
+    public override void Awake() {
+        base.Awake();
+        _offColor = system.main.startColor.color;
+    }
+
+    protected override void SetStateOn(bool skip = false)
+    {
+        base.SetStateOn(false);
+        var _temp = system.main.startColor;
+        _temp.color = onColor;
+    }
+
+    protected override void SetStateOff(bool skip = false)
+    {
+        base.SetStateOff(false);
+        var _temp = system.main.startColor;
+        _temp.color = _offColor;
+    }
+}

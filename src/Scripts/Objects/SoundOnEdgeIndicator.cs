@@ -1,0 +1,15 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public class SoundOnEdgeIndicator : BaseIndicator
+{
+    protected override void SetStateOn(bool skip = false)
+    {
+        base.SetStateOn(false);
+    }
+
+    protected override void SetStateOff(bool skip = false)
+    {
+        base.SetStateOff(false);
+    }
+}

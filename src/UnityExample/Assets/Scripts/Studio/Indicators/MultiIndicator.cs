@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class MultiIndicator : BaseIndicator {
+    public override void Init(bool startingState) {
+        base.Init(startingState);
+        var children = GetComponentsInChildren<BaseIndicator>();
+        foreach (BaseIndicator child in children) {
+            if (child == this) {
+                continue;
+            }
+
+            child.Init(startingState);
+        }
+    }
+
+    protected override void SetStateOn(bool skip = false) {
+        base.SetStateOn(skip);
+        var children = GetComponentsInChildren<BaseIndicator>();
+        foreach (BaseIndicator child in children) {
+            if (child == this) {
+                continue;
+            }
+
+            child.SetState(true);
+        }
+    }
+
+    protected override void SetStateOff(bool skip = false) {
+        base.SetStateOff(skip);
+        var children = GetComponentsInChildren<BaseIndicator>();
+        foreach (BaseIndicator child in children) {
+            if (child == this) {
+                continue;
+            }
+
+            child.SetState(false, false);
+        }
+    }
+}

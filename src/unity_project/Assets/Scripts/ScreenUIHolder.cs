@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UIElements;
+
+public class ScreenUIHolder : MonoBehaviour
+{
+    
+}
