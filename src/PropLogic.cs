@@ -337,7 +337,7 @@ public static class PropLogic
         }
     }
 
-    public static long calculateResearchPointsProducedPerSecond(World world)
+    public unsafe static long calculateResearchPointsProducedPerSecond(World world)
     {
         var substrateMakerHandle = PropHandle.Null;
 

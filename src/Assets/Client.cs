@@ -40,6 +40,12 @@ public class Client : NetworkManager
         networkThread.Start();
     }
 
+    public override void Dispose()
+    {
+        base.Dispose();
+        udp.Dispose();
+    }
+
     public override void update(World world, InputActionManager inputActionManager)
     {
         handleReceive(world);

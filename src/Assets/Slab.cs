@@ -217,6 +217,20 @@ public unsafe class World
         yield return connectionPoints.slabs;
     }
 
+    // the layout that load reads: WorldData, then each part as an int32 byte count and its bytes
+    public byte[] save()
+    {
+        var stream = new System.IO.MemoryStream();
+        WorldData worldStruct = this.data;
+        stream.Write(new ReadOnlySpan<byte>(&worldStruct, sizeof(WorldData)));
+        foreach (UnmanagedArray2D u in parts())
+        {
+            stream.Write(BitConverter.GetBytes(u.sizeInBytes));
+            stream.Write(new ReadOnlySpan<byte>(u.bytes, u.sizeInBytes));
+        }
+        return stream.ToArray();
+    }
+
     public void load(byte[] bytes)
     {
         if (this.resetSyncerOnNextLoad)

@@ -101,7 +101,7 @@ public class MoveObjectInteraction : InteractionMode
             Utils.PlacementInfo attachSurfaceAtCursor = Utils.GetAttachSurfaceAtCursor(interactionRange);
             if (!attachSurfaceAtCursor.valid)
             {
-                gameHud.ChangeLeftClickPrompt("Can't place here", accent: false);
+                gameHud.ChangeLeftClickPrompt("Can't place here", enabled: false);
                 return false;
             }
             rotationAmount += UnityEngine.Input.mouseScrollDelta.y * 6f;

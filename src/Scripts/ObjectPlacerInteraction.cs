@@ -71,7 +71,7 @@ public class ObjectPlacerInteraction : InteractionMode
         {
             gameHud.ChangeRightClickPrompt("Remove");
             hologramInstance.SetActive(value: true);
-            hologramInstance.GetComponentInChildren<HologramProp>().SetState(pos: false);
+            hologramInstance.GetComponentInChildren<HologramProp>().SetState(newState: false);
             hologramInstance.transform.position = propBehaviour.transform.position;
             hologramInstance.transform.rotation = propBehaviour.transform.rotation;
             hologramInstance.transform.localScale = Vector3.one * 1.1f;
@@ -91,7 +91,7 @@ public class ObjectPlacerInteraction : InteractionMode
         hologramInstance.GetComponentInChildren<HologramProp>().SetState(flag);
         if (!attachSurfaceAtCursor.valid)
         {
-            gameHud.ChangeLeftClickPrompt("Can't place here", accent: false);
+            gameHud.ChangeLeftClickPrompt("Can't place here", enabled: false);
             hologramInstance.SetActive(value: false);
             return false;
         }

@@ -35,7 +35,7 @@ public class ConsolidatorBehaviour : PropBehaviour, IAmMovable, TooltipProvider
         int satisfiedCount = 0;
         for (int i = 0; i < prop->nodeCount; i++)
         {
-            if (SystemHolder.instance.world.get(prop->getNode(i)).satisfied) {
+            if (SystemHolder.instance.world.get(prop->getNode(i))->satisfied) {
                 satisfiedCount++;
             }
         }

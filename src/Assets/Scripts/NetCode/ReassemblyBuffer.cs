@@ -49,4 +49,23 @@ public class ReassemblyBuffer
         return packetData;
     }
 
+    // stores a part of a chunked packet; a part of a newer packet starts that packet over, a stale part is dropped
+    public void addPart(PacketChunk chunk)
+    {
+        if (chunk.length < Marshal.SizeOf<PacketChunkHeader>()) return;
+        PacketChunkHeader header = MemoryMarshal.Read<PacketChunkHeader>(chunk.bytes);
+        uint packetIndex = (uint)header.packetIndex;
+        int partIndex = (int)header.partIndex;
+        int partCount = (int)header.partCount;
+        if (partCount <= 0 || partIndex < 0 || partIndex >= partCount) return;
+        if (packetIndex < currentPacketIndex) return;
+        if (parts == null || packetIndex > currentPacketIndex)
+        {
+            currentPacketIndex = packetIndex;
+            parts = new PacketChunk[partCount];
+        }
+        if (parts.Length != partCount) return;
+        parts[partIndex] = chunk;
+    }
+
 }

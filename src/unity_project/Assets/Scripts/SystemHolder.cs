@@ -216,7 +216,7 @@ public class SystemHolder
     {
         SUtil.ReleaseAssert(Math.Abs(60f - 1f / Time.fixedDeltaTime) < 1e-3f);
         SUtil.ReleaseAssertEqual(sizeof(PlayerData), 40);
-        SUtil.ReleaseAssertEqual(sizeof(ClientToServerPacket), 200);
+        SUtil.ReleaseAssertEqual(sizeof(ClientToServerPacket), 555);
         SUtil.ReleaseAssert(false == false);
     }
 

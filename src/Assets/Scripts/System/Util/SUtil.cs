@@ -4,7 +4,7 @@ using UnityEngine;
 
 // Some "miscellaneous" utilities
 
-public class SUtil
+public static class SUtil
 {
     public static void ReleaseAssert(bool val, string message = "")
     {
@@ -22,7 +22,7 @@ public class SUtil
     {
     }
 
-    public static void shuffle<T>(IList<T> list, System.Random random)
+    public static void shuffle<T>(this IList<T> list, System.Random random)
     {
         int n = list.Count;
         while (n > 1)

@@ -127,6 +127,20 @@ public unsafe struct Prop
     public bool getLocked(int i) => Bit.get(_lockedFlags, i);
     public void setLocked(int i, bool val) => Bit.set(ref _lockedFlags, i, val);
     public PropHandle getHandleToSelf() => PropAllocator.convertHandle(SlabAllocator<ConnectionPoint>.fabricateHandleFromHeader(slabHeader));
+
+    public NodeHandle getNode(int i)
+    {
+        SUtil.ReleaseAssert(i >= 0 && i < MAX_NODE_COUNT);
+        return new NodeHandle { real = new SlabHandle { v = (int)_nodeIds[i * 2], generation = _nodeIds[i * 2 + 1] } };
+    }
+
+    public void addNode(NodeHandle h)
+    {
+        SUtil.ReleaseAssert(nodeCount < MAX_NODE_COUNT);
+        _nodeIds[nodeCount * 2] = (uint)h.real.v;
+        _nodeIds[nodeCount * 2 + 1] = h.real.generation;
+        nodeCount++;
+    }
 }
 
 public struct PlatformExtraData

@@ -119,7 +119,7 @@ public class GameHud : MonoBehaviour {
 
         if (questLog.shouldShowMachineMakerProgress) {
             var labelText = "";
-            ref var props = ref root.props;
+            var props = root.props;
             for (var i = 0; i < props.slabs.size; i++) {
                 var prop = props.slabs.get(i);
                 if (!prop->slabHeader.allocated || prop->prototypeId != PropPrototypeId.MachineMaker) {

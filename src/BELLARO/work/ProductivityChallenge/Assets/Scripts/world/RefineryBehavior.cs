@@ -1,5 +1,6 @@
 using Unity;
 using UnityEngine;
+using UnityEngine.UIElements;
 
 public class RefineryBehavior : PropBehaviour, IAmMovable, TooltipProvider {
     public RefineryBehavior() : base(PropPrototypeId.Refinery) {

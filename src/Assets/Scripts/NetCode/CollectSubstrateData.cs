@@ -1,0 +1,4 @@
+// takes an available substrate from the substrate maker: no data
+public struct CollectSubstrateData
+{
+}

@@ -1,0 +1,16 @@
+public enum InputActionType : byte
+{
+    None = 0, // an empty slot
+    PlacePropWithCost,
+    RemovePropWithCraftCostRefund,
+    MoveProp,
+    Disintegrate,
+    CollectCollectable,
+    SetPropUpgradeSlot,
+    CollectMakerOutput,
+    InsertMakerInput,
+    BuyMachine,
+    BuyItem,
+    CycleGoalSinkInput,
+    CollectSubstrate,
+}

@@ -1,0 +1,12 @@
+using System.Threading;
+
+public partial class Server
+{
+    void networkThreadLoop()
+    {
+        while (!done)
+        {
+            Thread.Sleep(10);
+        }
+    }
+}

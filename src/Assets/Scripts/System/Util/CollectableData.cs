@@ -1,0 +1,5 @@
+public struct CollectableData
+{
+    public InventoryItemPrototypeId givenItem;
+    public int amount;
+}

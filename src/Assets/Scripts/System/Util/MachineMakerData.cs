@@ -1,0 +1,5 @@
+public struct MachineMakerData
+{
+    public long storedGoalJuice;
+    public PropHandle lastMachineCreated;
+}

@@ -1,0 +1,4 @@
+public enum PipeType : byte
+{
+    Standard = 0,
+}

@@ -1,0 +1,4 @@
+public struct TelepadData
+{
+    public int group;
+}

@@ -1,0 +1,7 @@
+// a block of native memory that World.save/load copy as raw bytes
+public unsafe interface UnmanagedArray2D
+{
+    void reallocInBytes(int newByteSize, bool zeroNew = false);
+    void* bytes { get; }
+    int sizeInBytes { get; }
+}
