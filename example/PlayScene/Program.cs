@@ -4,8 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UIElements;
+using Fluid = FluidPrototypeId;
+using Id = PropPrototypeId;
+using Item = InventoryItemPrototypeId;
 using Object = UnityEngine.Object;
 
 static class Program
@@ -18,12 +22,13 @@ static class Program
         if (args.Length > 0 && args[0] != "--")
         {
             // SystemHolder reads what follows a literal "--", as a Unity player's command line has it.
-            Console.Error.WriteLine("Pass the mode after \"--\": dotnet run --project example/PlayScene -- -- " + string.Join(' ', args));
+            Console.Error.WriteLine("Put the mode after \"--\": dotnet run --project example/PlayScene -- -- " + args[0]);
             return 2;
         }
         Engine.RegisterScene("PlayScene", BuildPlayScene);
         Time.fixedDeltaTime = 1f / 60f;
         Engine.LoadScene("PlayScene");
+        Engine.Frame(); // the first frame: Start builds the HUD and the menu before any command
         string line;
         while ((line = Console.ReadLine()) != null && Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries), line))
         {
@@ -44,15 +49,14 @@ static class Program
         var camera = new GameObject("Camera");
         camera.transform.SetParent(player.transform, false);
         camera.transform.localPosition = new Vector3(0f, 1.7f, 0f);
-        var fpc = player.AddComponent<FirstPersonController>();
-        fpc.characterCamera = camera.AddComponent<Camera>();
+        player.AddComponent<FirstPersonController>().characterCamera = camera.AddComponent<Camera>();
 
-        var hud = Document("ScreenUI", "UI/Hud");
+        // Start runs in creation order: GameHud fills the HUD before TestHud names the location in it
+        var hud = Document("ScreenUI", Resources.Load<VisualTreeAsset>("UI/Hud"));
         hud.gameObject.AddComponent<ScreenUIHolder>();
         BuildModes(camera.transform, hud);
         new GameObject("GameHud").AddComponent<GameHud>();
-        var menu = Document("MainMenu", null);
-        menu.gameObject.AddComponent<MainMenu>().styleSheet = Resources.Load<StyleSheet>("UI/MainMenu");
+        Document("MainMenu", null).gameObject.AddComponent<MainMenu>().styleSheet = Resources.Load<StyleSheet>("UI/MainMenu");
         new GameObject("TestHud").AddComponent<TestHud>();
 
         // the hull: a floor and four walls that pipes and buildings attach to
@@ -61,31 +65,28 @@ static class Program
         Surface("WallSouth", new Vector3(0f, 2f, -30.5f), new Vector3(60f, 4f, 1f));
         Surface("WallEast", new Vector3(30.5f, 2f, 0f), new Vector3(1f, 4f, 60f));
         Surface("WallWest", new Vector3(-30.5f, 2f, 0f), new Vector3(1f, 4f, 60f));
-
         PlaceProps();
     }
 
-    static UIDocument Document(string name, string layout)
+    static UIDocument Document(string name, VisualTreeAsset layout)
     {
         var document = new GameObject(name).AddComponent<UIDocument>();
-        if (layout != null)
-        {
-            document.visualTreeAsset = Resources.Load<VisualTreeAsset>(layout);
-        }
+        document.visualTreeAsset = layout;
         documents.Add(document);
         return document;
     }
 
+    // The tools, in toolbar order (hotkeys 1..9), on objects under the camera; the holograms stand in the world.
     static void BuildModes(Transform camera, UIDocument hud)
     {
-        var selectorObject = new GameObject("InteractionModeSelector");
-        selectorObject.transform.SetParent(camera, false);
+        var selector = new GameObject("InteractionModeSelector");
+        selector.transform.SetParent(camera, false);
         var good = Resources.Load<Material>("Materials/HologramGood");
         var bad = Resources.Load<Material>("Materials/HologramBad");
         T Mode<T>() where T : InteractionMode
         {
             var o = new GameObject(typeof(T).Name);
-            o.transform.SetParent(selectorObject.transform, false);
+            o.transform.SetParent(selector.transform, false);
             var mode = o.AddComponent<T>();
             mode.interactorTransform = camera;
             mode.visibleOnToolbar = true;
@@ -93,22 +94,19 @@ static class Program
         }
         GameObject Hologram(string name)
         {
-            var o = new GameObject(name);
-            var prop = o.AddComponent<HologramProp>();
-            prop.correctMaterial = good;
-            prop.wrongMaterial = bad;
-            return o;
+            var prop = new GameObject(name).AddComponent<HologramProp>();
+            (prop.correctMaterial, prop.wrongMaterial) = (good, bad);
+            return prop.gameObject;
         }
 
         var finger = Mode<FingerInteraction>();
         var pipe = Mode<PipeInteraction>();
         pipe.mainCamera = camera.GetComponent<Camera>();
         pipe.pipeHologramPrefab = Resources.Load<GameObject>("PipeHologram");
-        pipe.goodPlacement = good;
-        pipe.badPlacement = bad;
+        (pipe.goodPlacement, pipe.badPlacement) = (good, bad);
         var placer = Mode<ObjectPlacerInteraction>();
         placer.hologramInstance = Hologram("PlacerHologram");
-        placer.currentlyPlacing = PropPrototypeId.BioVat;
+        placer.currentlyPlacing = Id.BioVat;
         var move = Mode<MoveObjectInteraction>();
         move.hologramInstance = Hologram("MoveHologram");
         var modes = new List<InteractionMode> { finger, pipe, placer, move, Mode<DisintegratorTool>(),
@@ -117,104 +115,101 @@ static class Program
         super.controlledModes = new InteractionMode[] { finger, pipe, move };
         modes.Add(super);
 
-        var selector = selectorObject.AddComponent<InteractionModeSelector>();
-        selector.allModes = modes;
-        selector.uiRoot = hud;
+        var modeSelector = selector.AddComponent<InteractionModeSelector>();
+        modeSelector.allModes = modes;
+        modeSelector.uiRoot = hud;
     }
 
-    static void Surface(string name, Vector3 center, Vector3 size)
+    static GameObject Box(string name, Vector3 center, Vector3 size)
     {
         var o = new GameObject(name);
         o.transform.position = center;
         o.AddComponent<BoxCollider>().size = size;
-        o.AddComponent<PlacementTargetProvider>().AllowedPlacementTypes =
-            PlacementTargetProvider.PlacementTypes.Pipes | PlacementTargetProvider.PlacementTypes.Buildings;
+        return o;
     }
 
-    static T Prop<T>(PropPrototypeId id, float x, float z, float yaw = 0f) where T : Component
+    static void Surface(string name, Vector3 center, Vector3 size) =>
+        Box(name, center, size).AddComponent<PlacementTargetProvider>().AllowedPlacementTypes =
+            PlacementTargetProvider.PlacementTypes.Pipes | PlacementTargetProvider.PlacementTypes.Buildings;
+
+    // A prop placed from its prefab on the floor, with its level-design settings.
+    static void Prop<T>(Id id, float x, float z, Action<T> set) where T : PropBehaviour
     {
         var prefab = Resources.Load<GameObject>("PropPrefabs/" + id);
-        return Object.Instantiate(prefab, new Vector3(x, 0f, z), Quaternion.Euler(0f, yaw, 0f)).GetComponent<T>();
+        var prop = Object.Instantiate(prefab, new Vector3(x, 0f, z), Quaternion.identity).GetComponent<T>();
+        set?.Invoke(prop);
     }
 
-    static PropBehaviour Prop(PropPrototypeId id, float x, float z, float yaw = 0f) => Prop<PropBehaviour>(id, x, z, yaw);
+    static void Prop(Id id, float x, float z) => Prop<PropBehaviour>(id, x, z, null);
 
     static void PlaceProps()
     {
         // the cryo storage chamber: a hack spike behind a secret compartment, then two hack spike doors
-        Prop<CollectableItemBehavior>(PropPrototypeId.CollectableHackSpike, -4f, -24f).editorOnly_givenItem = InventoryItemPrototypeId.HackSpike;
-        var compartment = new GameObject("SecretCompartment");
-        compartment.transform.position = new Vector3(-3.4f, 0.75f, -24f);
-        compartment.AddComponent<BoxCollider>().size = new Vector3(0.2f, 1.5f, 1.5f);
-        compartment.AddComponent<SecretCompartment>();
-        Prop(PropPrototypeId.DoorSingleItem, 0f, -18f);
-        Prop(PropPrototypeId.DoorSingleItem, 0f, -14f);
+        Prop<CollectableItemBehavior>(Id.CollectableHackSpike, -4f, -24f, c => c.editorOnly_givenItem = Item.HackSpike);
+        Box("SecretCompartment", new Vector3(-3.4f, 0.75f, -24f), new Vector3(0.2f, 1.5f, 1.5f)).AddComponent<SecretCompartment>();
+        Prop(Id.DoorSingleItem, 0f, -18f);
+        Prop(Id.DoorSingleItem, 0f, -14f);
 
-        // local access: broken pipes to clear and a pipe puzzle to mend; loot around it
-        Prop<BrokenPipeBehaviour>(PropPrototypeId.BrokenPipe, 5f, -10f).meshIndex = 0;
-        Prop(PropPrototypeId.PipePuzzle, 8f, -10f);
-        var rack = Prop<RefreshableLootBehavior>(PropPrototypeId.ToolRack, -6f, -10f);
-        rack.editorOnly_itemGiven = InventoryItemPrototypeId.Scrap;
-        rack.editorOnly_maxAmount = 3;
-        rack.editorOnly_amountPerPull = 1;
-        var cell = Prop<CollectableItemBehavior>(PropPrototypeId.CollectablePowerCell, -4f, -6f);
-        cell.editorOnly_givenItem = InventoryItemPrototypeId.PowerCell;
-        cell.editorOnly_amount = 1;
-        var junk = Prop<JunkObjectBehavior>(PropPrototypeId.JunkObject, -8f, -6f);
-        junk.editorOnly_givenItem = InventoryItemPrototypeId.Scrap;
-        junk.editorOnly_neededItem = InventoryItemPrototypeId.DisintegratorCharge;
-        junk.editorOnly_meshIndex = 0;
+        // local access: a broken pipe to clear and a pipe puzzle to mend; loot around them
+        Prop<BrokenPipeBehaviour>(Id.BrokenPipe, 5f, -10f, b => b.meshIndex = 0);
+        Prop(Id.PipePuzzle, 8f, -10f);
+        Prop<RefreshableLootBehavior>(Id.ToolRack, -6f, -10f, r =>
+            (r.editorOnly_itemGiven, r.editorOnly_maxAmount, r.editorOnly_amountPerPull) = (Item.Scrap, 3, 1));
+        Prop<CollectableItemBehavior>(Id.CollectablePowerCell, -4f, -6f, c =>
+            (c.editorOnly_givenItem, c.editorOnly_amount) = (Item.PowerCell, 1));
+        Prop<JunkObjectBehavior>(Id.JunkObject, -8f, -6f, j =>
+            (j.editorOnly_givenItem, j.editorOnly_neededItem, j.editorOnly_meshIndex) = (Item.Scrap, Item.DisintegratorCharge, 0));
 
-        // workshop: recycler, vending machine and a placement trigger
-        Prop(PropPrototypeId.Recycler, 4f, 0f);
-        Prop(PropPrototypeId.VendingMachine, 8f, 0f);
-        var trigger = new GameObject("PlacementModeTrigger");
-        trigger.transform.position = new Vector3(11f, 1f, 0f);
-        trigger.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
-        var placement = trigger.AddComponent<PlacementModeTrigger>();
-        placement.whatToPlace = PropPrototypeId.BioVat;
-        placement.enablingResearch = ResearchId.Base;
+        // workshop: recycler, vending machine and a trigger that starts placing a bio vat
+        Prop(Id.Recycler, 4f, 0f);
+        Prop(Id.VendingMachine, 8f, 0f);
+        var trigger = Box("PlacementModeTrigger", new Vector3(11f, 1f, 0f), Vector3.one * 0.5f).AddComponent<PlacementModeTrigger>();
+        (trigger.whatToPlace, trigger.enablingResearch) = (Id.BioVat, ResearchId.Base);
 
-        // tech: the substrate maker and a row of research nodes
-        Prop(PropPrototypeId.SubstrateMaker, -15f, 5f);
-        Research(ResearchId.Pipes, -11f, 0f);
-        Research(ResearchId.HackSpikes, -11f, 3f, FluidPrototypeId.Spark);
-        Research(ResearchId.Lights, -11f, 6f, FluidPrototypeId.Spark);
-        Research(ResearchId.Platforms, -11f, 9f, FluidPrototypeId.Flux);
-        Research(ResearchId.MachineMoving, -11f, 12f, FluidPrototypeId.Flux);
-        Research(ResearchId.OverrideModules, -11f, 15f, FluidPrototypeId.Matter);
-        Research(ResearchId.DisintegrationTool, -11f, 18f, FluidPrototypeId.Matter);
+        // tech: the substrate maker, a row of research nodes (what their inputs need) and sources to feed them
+        Prop(Id.SubstrateMaker, -16f, 8f);
+        Research(ResearchId.Pipes, -11f, -3f);
+        Research(ResearchId.HackSpikes, -11f, 0f, Fluid.Spark);
+        Research(ResearchId.Lights, -11f, 3f, Fluid.Spark);
+        Research(ResearchId.MachineMoving, -11f, 6f, Fluid.Spark, Fluid.DataT1);
+        Research(ResearchId.OverrideModules, -11f, 9f, Fluid.Matter);
+        Research(ResearchId.Platforms, -11f, 12f, Fluid.Flux);
+        Research(ResearchId.DisintegrationTool, -11f, 15f, Fluid.Flux);
+        Research(ResearchId.OrganicsProcessing, -11f, 18f, Fluid.Aether);
+        Research(ResearchId.PowerCellManufacture, -11f, 21f, Fluid.Matter, Fluid.Spark);
+        Prop(Id.SourceSpark, -6f, 3f);
+        Prop(Id.SourceFlux, -6f, 13f);
 
-        // a source feeding a machine that feeds an overclocker beside the substrate maker
-        Prop(PropPrototypeId.SourceSpark, -24f, 16f);
-        Prop(PropPrototypeId.Congealer, -20f, 16f);
-        Prop<EndGoalSinkBehaviour>(PropPrototypeId.EndGoalSink, -19f, 9f).editorOnly_startingInput = FluidPrototypeId.Matter;
+        // a source feeding a machine (Aether into the refinery, Matter out) that feeds an overclocker by the substrate maker
+        Prop(Id.SourceAether, -26f, 20f);
+        Prop(Id.Refinery, -22f, 16f);
+        Prop<EndGoalSinkBehaviour>(Id.EndGoalSink, -20f, 10f, s => s.editorOnly_startingInput = Fluid.Matter);
 
-        // the other ship systems, a pair of teleport pads and the big door
-        Prop(PropPrototypeId.MachineMaker, 18f, 12f);
-        Prop(PropPrototypeId.LifeSupport, 18f, -12f);
+        // the other ship systems, a pair of teleport pads powered by Spark, and the big door
+        Prop(Id.MachineMaker, 18f, 12f);
+        Prop(Id.LifeSupport, 18f, -12f);
         foreach (var (x, z) in new[] { (22f, 22f), (-22f, -22f) })
         {
-            var pad = Prop<TeleportPadBehavior>(PropPrototypeId.TeleportPad, x, z);
-            pad.editorOnly_group = 0;
-            pad.editorOnly_fluidRequired = FluidPrototypeId.Spark;
+            Prop<TeleportPadBehavior>(Id.TeleportPad, x, z, p =>
+                (p.editorOnly_group, p.editorOnly_fluidRequired) = (0, Fluid.Spark));
         }
-        Prop(PropPrototypeId.DoorGarageItem, 0f, 28f);
+        Prop(Id.DoorGarageItem, 0f, 28f);
     }
 
-    // A research node: its research, and the fluid that its input points need (None: the substrate alone unlocks it).
-    static void Research(ResearchId research, float x, float z, FluidPrototypeId needs = FluidPrototypeId.None)
-    {
-        var node = Prop<ResearchNodeBehaviour>(PropPrototypeId.ResearchNode, x, z, 90f);
-        node.editorOnly_startingResearchId = research;
-        foreach (var point in node.GetComponent<NodeBody>().myConnectionPointBodies)
+    // A research node: its research and, in order, the fluids its input points need (none: the substrate alone unlocks it).
+    static void Research(ResearchId research, float x, float z, params Fluid[] needs) =>
+        Prop<ResearchNodeBehaviour>(Id.ResearchNode, x, z, node =>
         {
-            if (point.editorOnly_connectionPointType == ConnectionPointType.Input)
+            node.editorOnly_startingResearchId = research;
+            int i = 0;
+            foreach (var point in node.GetComponent<NodeBody>().myConnectionPointBodies)
             {
-                point.editorOnly_fluidType = needs;
+                if (point.editorOnly_connectionPointType == ConnectionPointType.Input)
+                {
+                    point.editorOnly_fluidType = i < needs.Length ? needs[i++] : Fluid.None;
+                }
             }
-        }
-    }
+        });
 
     // ---- device commands ----
 
@@ -222,92 +217,77 @@ static class Program
     {
         if (w.Length == 0) return true;
         var fpc = Object.FindFirstObjectByType<FirstPersonController>();
-        switch (w[0])
+        try
         {
-            case "frames":
-                for (int i = int.Parse(w[1], inv); i > 0; i--) Engine.Frame();
-                break;
-            case "press":
-                Input.SetKey(Key(w[1]), true);
-                Engine.Frame();
-                Input.SetKey(Key(w[1]), false);
-                break;
-            case "hold":
-                Input.SetKey(Key(w[1]), true);
-                break;
-            case "release":
-                Input.SetKey(Key(w[1]), false);
-                break;
-            case "scroll":
-                Input.SetMouseScrollDelta(new Vector2(0f, F(w[1])));
-                Engine.Frame();
-                Input.SetMouseScrollDelta(Vector2.zero);
-                break;
-            case "look":
-                {
-                    var d = new Vector3(F(w[1]), F(w[2]), F(w[3])) - fpc.characterCamera.transform.position;
-                    float yaw = MathF.Atan2(d.x, d.z) * 180f / MathF.PI;
-                    float pitch = -MathF.Atan2(d.y, MathF.Sqrt(d.x * d.x + d.z * d.z)) * 180f / MathF.PI;
-                    fpc.teleport(fpc.transform.position, new Vector3(pitch, yaw, 0f));
-                    break;
-                }
-            case "goto":
-                {
-                    var pitch = fpc.characterCamera.transform.localEulerAngles.x;
-                    fpc.teleport(new Vector3(F(w[1]), F(w[2]), F(w[3])), new Vector3(pitch, fpc.transform.eulerAngles.y, 0f));
-                    break;
-                }
-            case "click":
-                {
-                    var name = line.Substring(line.IndexOf("click") + 5).Trim();
-                    var buttons = documents.SelectMany(d => d.rootVisualElement.Query<Button>().ToList()).ToList();
-                    var button = buttons.FirstOrDefault(b => b.name == name) ?? buttons.FirstOrDefault(b => string.IsNullOrEmpty(b.name) && b.text == name);
-                    if (button == null)
+            switch (w[0])
+            {
+                case "frames": for (int i = int.Parse(w[1], inv); i > 0; i--) Engine.Frame(); break;
+                case "press": Input.SetKey(Key(w[1]), true); Engine.Frame(); Input.SetKey(Key(w[1]), false); break;
+                case "hold": Input.SetKey(Key(w[1]), true); break;
+                case "release": Input.SetKey(Key(w[1]), false); break;
+                case "scroll": Input.SetMouseScrollDelta(new Vector2(0f, F(w[1]))); Engine.Frame(); break;
+                case "look":
                     {
-                        Console.WriteLine("no button " + name);
+                        // FirstPersonController.teleport takes the camera's pitch and the body's yaw
+                        var d = new Vector3(F(w[1]), F(w[2]), F(w[3])) - fpc.characterCamera.transform.position;
+                        float yaw = MathF.Atan2(d.x, d.z) * 180f / MathF.PI;
+                        float pitch = -MathF.Atan2(d.y, MathF.Sqrt(d.x * d.x + d.z * d.z)) * 180f / MathF.PI;
+                        fpc.teleport(fpc.transform.position, new Vector3(pitch, yaw, 0f));
                         break;
                     }
-                    button.SendEvent(new MouseUpEvent());
-                    Engine.Frame();
+                case "goto":
+                    fpc.teleport(new Vector3(F(w[1]), F(w[2]), F(w[3])),
+                        new Vector3(fpc.characterCamera.transform.localEulerAngles.x, fpc.transform.eulerAngles.y, 0f));
                     break;
-                }
-            case "type":
-                {
-                    var field = documents.Select(d => d.rootVisualElement.Q<TextField>(w[1])).FirstOrDefault(f => f != null);
-                    if (field == null) Console.WriteLine("no text field " + w[1]);
-                    else field.value = string.Join(' ', w.Skip(2));
+                case "click":
+                    {
+                        var name = line.Trim().Substring(5).Trim();
+                        var buttons = documents.SelectMany(d => d.rootVisualElement.Query<Button>().ToList()).ToList();
+                        var button = buttons.FirstOrDefault(b => b.name == name)
+                            ?? buttons.FirstOrDefault(b => string.IsNullOrEmpty(b.name) && b.text == name);
+                        if (button == null) { Console.WriteLine("no button " + name); break; }
+                        button.SendEvent(new MouseUpEvent());
+                        Engine.Frame();
+                        break;
+                    }
+                case "type":
+                    {
+                        var field = documents.Select(d => d.rootVisualElement.Q<TextField>(w[1])).FirstOrDefault(f => f != null);
+                        if (field == null) Console.WriteLine("no text field " + w[1]);
+                        else field.value = string.Join(' ', w.Skip(2));
+                        break;
+                    }
+                case "call": Call(w[1], w[2]); break;
+                case "screen":
+                    foreach (var document in documents)
+                    {
+                        Console.WriteLine("== " + document.gameObject.name);
+                        Console.Write(UIRenderer.Dump(document.rootVisualElement));
+                    }
                     break;
-                }
-            case "call":
-                Call(w[1], w[2]);
-                break;
-            case "screen":
-                foreach (var document in documents)
-                {
-                    Console.WriteLine("== " + document.gameObject.name);
-                    Console.Write(UnityEngine.UIElements.UIRenderer.Dump(document.rootVisualElement));
-                }
-                break;
-            case "quit":
-                return false;
-            default:
-                Console.WriteLine("unknown command: " + line);
-                break;
+                case "quit": return false;
+                default: Console.WriteLine("unknown command: " + line); break;
+            }
+        }
+        catch (Exception e) when (e is FormatException or IndexOutOfRangeException or ArgumentException or OverflowException)
+        {
+            Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
         }
         return true;
     }
 
+    // As the editor's buttons do: a public parameterless method of a component of the named scene object.
     static void Call(string objectName, string methodName)
     {
         foreach (var component in Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.gameObject.name == objectName))
         {
             var method = component.GetType().GetMethod(methodName, Type.EmptyTypes);
-            if (method != null && method.IsPublic)
-            {
-                var result = method.Invoke(component, null);
-                Console.WriteLine(objectName + "." + methodName + (method.ReturnType == typeof(void) ? "" : " = " + result));
-                return;
-            }
+            if (method == null) continue;
+            object result;
+            try { result = method.Invoke(component, null); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
+            Console.WriteLine(objectName + "." + methodName + (method.ReturnType == typeof(void) ? "" : " = " + result));
+            return;
         }
         Console.WriteLine("no method " + objectName + "." + methodName);
     }
