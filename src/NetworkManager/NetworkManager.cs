@@ -21,10 +21,6 @@ public abstract class NetworkManager : IDisposable
     // Writes the player's slot of the player list, found by id, or else the first free slot.
     public static void updatePlayerData(World world, PlayerData playerData)
     {
-        if (playerData.id.Equals(NetUid.Empty))
-        {
-            return;
-        }
         int freeSlot = -1;
         for (int i = 0; i < 32; ++i)
         {

@@ -52,20 +52,13 @@ public class ReassemblyBuffer
     // stores a part of a chunked packet; a part of a newer packet starts that packet over, a stale part is dropped
     public void addPart(PacketChunk chunk)
     {
-        if (chunk.length < Marshal.SizeOf<PacketChunkHeader>()) return;
         PacketChunkHeader header = MemoryMarshal.Read<PacketChunkHeader>(chunk.bytes);
-        uint packetIndex = (uint)header.packetIndex;
-        int partIndex = (int)header.partIndex;
-        int partCount = (int)header.partCount;
-        if (partCount <= 0 || partIndex < 0 || partIndex >= partCount) return;
-        if (packetIndex < currentPacketIndex) return;
-        if (parts == null || packetIndex > currentPacketIndex)
+        if (header.packetIndex < currentPacketIndex) return;
+        if (parts == null || header.packetIndex > currentPacketIndex)
         {
-            currentPacketIndex = packetIndex;
-            parts = new PacketChunk[partCount];
+            currentPacketIndex = header.packetIndex;
+            parts = new PacketChunk[header.partCount];
         }
-        if (parts.Length != partCount) return;
-        parts[partIndex] = chunk;
+        parts[header.partIndex] = chunk;
     }
-
 }
