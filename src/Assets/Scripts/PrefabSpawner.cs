@@ -7,7 +7,7 @@ public class PrefabSpawner : MonoBehaviour
 
     public void Generate()
     {
-        for (int i = transform.childCount - 1; i > 0; i--)
+        for (int i = transform.childCount - 1; i >= 0; i--)
         {
             Destroy(transform.GetChild(i).gameObject);
         }
