@@ -574,6 +574,11 @@ public static class PropLogic
     {
         switch (prop->prototypeId)
         {
+            case PropPrototypeId.ToolRack:
+            case PropPrototypeId.OverheadLocker:
+            case PropPrototypeId.OxyRack:
+            case PropPrototypeId.LootablePanel:
+            case PropPrototypeId.CanisterRack:
             case PropPrototypeId.BoxCrate:
             case PropPrototypeId.CollectableGeneric:
             case PropPrototypeId.CollectableComponent:
@@ -666,6 +671,7 @@ public static class PropLogic
         switch (prop->prototypeId)
         {
             case PropPrototypeId.JunkObject:
+            case PropPrototypeId.PlaceableLamp:
                 {
                     if (prop->data.junk.neededItem == 0)
                     {

@@ -12,7 +12,7 @@ using Id = PropPrototypeId;
 using Item = InventoryItemPrototypeId;
 using Object = UnityEngine.Object;
 
-static class Program
+public static class Program
 {
     static readonly CultureInfo inv = CultureInfo.InvariantCulture;
     static readonly List<UIDocument> documents = new();
@@ -39,7 +39,7 @@ static class Program
 
     // ---- the scene ----
 
-    static void BuildPlayScene()
+    public static void BuildPlayScene()
     {
         documents.Clear();
         new GameObject("SystemHolder").AddComponent<SystemHolder>();
@@ -66,6 +66,7 @@ static class Program
         Surface("WallEast", new Vector3(30.5f, 2f, 0f), new Vector3(1f, 4f, 60f));
         Surface("WallWest", new Vector3(-30.5f, 2f, 0f), new Vector3(1f, 4f, 60f));
         PlaceProps();
+        LevelDesign.Build();
     }
 
     static UIDocument Document(string name, VisualTreeAsset layout)
@@ -106,7 +107,7 @@ static class Program
         (pipe.goodPlacement, pipe.badPlacement) = (good, bad);
         var placer = Mode<ObjectPlacerInteraction>();
         placer.hologramInstance = Hologram("PlacerHologram");
-        placer.currentlyPlacing = Id.BioVat;
+        placer.currentlyPlacing = Id.Cauldron;
         var move = Mode<MoveObjectInteraction>();
         move.hologramInstance = Hologram("MoveHologram");
         var modes = new List<InteractionMode> { finger, pipe, placer, move, Mode<DisintegratorTool>(),
@@ -150,9 +151,10 @@ static class Program
         Prop(Id.DoorSingleItem, 0f, -18f);
         Prop(Id.DoorSingleItem, 0f, -14f);
 
-        // local access: a broken pipe to clear and a pipe puzzle to mend; loot around them
+        // local access: a broken pipe to clear, then a pipe puzzle to mend from the source behind it; loot around them
         Prop<BrokenPipeBehaviour>(Id.BrokenPipe, 5f, -10f, b => b.meshIndex = 0);
         Prop(Id.PipePuzzle, 8f, -10f);
+        Prop(Id.SourceSmall, 2f, -10f);
         Prop<RefreshableLootBehavior>(Id.ToolRack, -6f, -10f, r =>
             (r.editorOnly_itemGiven, r.editorOnly_maxAmount, r.editorOnly_amountPerPull) = (Item.Scrap, 3, 1));
         Prop<CollectableItemBehavior>(Id.CollectablePowerCell, -4f, -6f, c =>
@@ -160,21 +162,23 @@ static class Program
         Prop<JunkObjectBehavior>(Id.JunkObject, -8f, -6f, j =>
             (j.editorOnly_givenItem, j.editorOnly_neededItem, j.editorOnly_meshIndex) = (Item.Scrap, Item.DisintegratorCharge, 0));
 
-        // workshop: recycler, vending machine and a trigger that starts placing a bio vat
+        // workshop: recycler, vending machine, a trigger that starts placing a cauldron and the obtainium to pay for it
         Prop(Id.Recycler, 4f, 0f);
         Prop(Id.VendingMachine, 8f, 0f);
         var trigger = Box("PlacementModeTrigger", new Vector3(11f, 1f, 0f), Vector3.one * 0.5f).AddComponent<PlacementModeTrigger>();
-        (trigger.whatToPlace, trigger.enablingResearch) = (Id.BioVat, ResearchId.Base);
+        (trigger.whatToPlace, trigger.enablingResearch) = (Id.Cauldron, ResearchId.Base);
+        Prop<CollectableItemBehavior>(Id.CollectableGeneric, 6f, 3f, c => (c.editorOnly_givenItem, c.editorOnly_amount) = (Item.Obtainium, 40));
 
-        // tech: the substrate maker, a row of research nodes (what their inputs need) and sources to feed them
+        // tech: the substrate maker and two more substrates, a row of research nodes (what their inputs need) and sources to feed them
         Prop(Id.SubstrateMaker, -16f, 8f);
+        Prop<CollectableItemBehavior>(Id.CollectableGeneric, -14f, 5f, c => (c.editorOnly_givenItem, c.editorOnly_amount) = (Item.Substrate, 2));
         Research(ResearchId.Pipes, -11f, -3f);
         Research(ResearchId.HackSpikes, -11f, 0f, Fluid.Spark);
-        Research(ResearchId.Lights, -11f, 3f, Fluid.Spark);
-        Research(ResearchId.MachineMoving, -11f, 6f, Fluid.Spark, Fluid.DataT1);
+        Research(ResearchId.Lights, -11f, 3f);
+        Research(ResearchId.MachineMoving, -11f, 6f);
         Research(ResearchId.OverrideModules, -11f, 9f, Fluid.Matter);
         Research(ResearchId.Platforms, -11f, 12f, Fluid.Flux);
-        Research(ResearchId.DisintegrationTool, -11f, 15f, Fluid.Flux);
+        Research(ResearchId.DisintegrationTool, -11f, 15f);
         Research(ResearchId.OrganicsProcessing, -11f, 18f, Fluid.Aether);
         Research(ResearchId.PowerCellManufacture, -11f, 21f, Fluid.Matter, Fluid.Spark);
         Prop(Id.SourceSpark, -6f, 3f);

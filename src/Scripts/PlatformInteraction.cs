@@ -75,6 +75,60 @@ public class PlatformInteraction : InteractionMode
         platformHologramEnd.strip.SetActive(value: false);
     }
 
+    public override unsafe bool ModeUpdate()
+    {
+        World world = SystemHolder.instance.world;
+        _currentInteractionRange = Mathf.Clamp(_currentInteractionRange + UnityEngine.Input.mouseScrollDelta.y * interactionRangeStep, minInteractionRange, maxInteractionRange);
+        PlatformBehaviour targetBehaviour = getPlatformUnderCursor();
+        Prop* target = targetBehaviour != null ? world.tryGet(targetBehaviour.propHandle, PropPrototypeId.Platform) : null;
+        Utils.PlacementInfo attachSurfaceAtCursor = Utils.GetAttachSurfaceAtCursor(currentInteractionRange);
+        FinalPositions positions = calculateFinalPositions(targetBehaviour, attachSurfaceAtCursor);
+        bool building = !startPosition.isInvalid();
+        bool connecting = building && positions.endIdentifier.isPlatform;
+        bool targetIsInvalid = connecting && !PlatformLogic.canJoin(world, PlatformLogic.find(world, startPosition), target);
+        bool segmentTooLong = building && (positions.end - positions.start).magnitude > maxSegmentLength;
+        bool secondFloating = building && !startPosition.grounded && !positions.endIdentifier.grounded;
+        PlacePlatformData segment = new PlacePlatformData { start = startPosition, end = positions.endIdentifier };
+        bool affordable = PlatformLogic.cost(world, segment) <= world.data.inventory.getCount(InventoryItemPrototypeId.Platform);
+        bool placementError = building && (positions.end == Utils.INVALID_VECTOR3 || targetIsInvalid || segmentTooLong || secondFloating || !affordable);
+        updateHolograms(connecting ? targetBehaviour : null, positions.start, positions.end, placementError);
+        // while building, the end is always somewhere: on the surface, a platform, or floating at the range
+        updateToolLabels(building && !connecting ? null : target, targetIsInvalid, building ? new Utils.PlacementInfo { valid = true } : attachSurfaceAtCursor, segmentTooLong, secondFloating);
+        if (building && !affordable)
+        {
+            gameHud.ChangeLeftClickPrompt("Not enough Platforms", enabled: false);
+        }
+        if (InputFixed.GetMouseButtonDown(1))
+        {
+            if (building)
+            {
+                startPosition = PlatformPointNetworkIdentifier.INVALID;
+                return true;
+            }
+            if (target != null)
+            {
+                SystemHolder.instance.inputActionManager.add(new RemovePlatformData { platform = new PropNetworkIdentifier(target) });
+                return true;
+            }
+        }
+        if (InputFixed.GetMouseButtonDown(0))
+        {
+            if (building && !placementError)
+            {
+                SystemHolder.instance.inputActionManager.add(segment);
+                // go on from a new end; a joined platform ends the chain
+                startPosition = connecting ? PlatformPointNetworkIdentifier.INVALID : positions.endIdentifier;
+                return true;
+            }
+            if (!building && (target != null || positions.start != Utils.INVALID_VECTOR3))
+            {
+                startPosition = target != null ? new PlatformPointNetworkIdentifier(target) : new PlatformPointNetworkIdentifier(positions.start, true);
+                return true;
+            }
+        }
+        return false;
+    }
+
     private unsafe void updateToolLabels(Prop* targetPlatform, bool targetPlatformIsInvalidConnectionTarget, Utils.PlacementInfo attachSurfaceAtCursor, bool segmentTooLong, bool tryingToPlaceSecondFloatingPlatform)
     {
         if (startPosition.isInvalid())

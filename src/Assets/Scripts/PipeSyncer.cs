@@ -51,6 +51,12 @@ public class PipeSyncer
         ConnectionPoint* pointA = world.get(liveObject.connection.a);
         ConnectionPoint* pointB = world.get(liveObject.connection.b);
 
+        // a moved prop takes its pipes' ends along: the pipe is made again between them
+        if (liveObject.transform.position != pointA->getPosition(world) || liveObject.pipeMesh.localScale.z != liveObject.CurrentPipeLength())
+        {
+            return false;
+        }
+
         var pointASqrMag = (pointA->getPosition(world) - SystemHolder.instance.playerObject.transform.position).sqrMagnitude;
         var pointBSqrMag = (pointB->getPosition(world) - SystemHolder.instance.playerObject.transform.position).sqrMagnitude;
         if (Math.Min(pointASqrMag, pointBSqrMag) > 100 * 100)

@@ -19,6 +19,12 @@ public struct InputAction
     [FieldOffset(1)] public BuyItemData buyItem;
     [FieldOffset(1)] public CycleGoalSinkInputData cycleGoalSinkInput;
     [FieldOffset(1)] public CollectSubstrateData collectSubstrate;
+    [FieldOffset(1)] public ConnectPipeData connectPipe;
+    [FieldOffset(1)] public PlacePipeSphereData placePipeSphere;
+    [FieldOffset(1)] public RemovePipeData removePipe;
+    [FieldOffset(1)] public RemoveBrokenPipeData removeBrokenPipe;
+    [FieldOffset(1)] public PlacePlatformData placePlatform;
+    [FieldOffset(1)] public RemovePlatformData removePlatform;
 
     public static implicit operator InputAction(PlacePropWithCostData d) => new InputAction { type = InputActionType.PlacePropWithCost, placePropWithCost = d };
     public static implicit operator InputAction(RemovePropWithCraftCostRefundData d) => new InputAction { type = InputActionType.RemovePropWithCraftCostRefund, removePropWithCraftCostRefund = d };
@@ -32,4 +38,10 @@ public struct InputAction
     public static implicit operator InputAction(BuyItemData d) => new InputAction { type = InputActionType.BuyItem, buyItem = d };
     public static implicit operator InputAction(CycleGoalSinkInputData d) => new InputAction { type = InputActionType.CycleGoalSinkInput, cycleGoalSinkInput = d };
     public static implicit operator InputAction(CollectSubstrateData d) => new InputAction { type = InputActionType.CollectSubstrate, collectSubstrate = d };
+    public static implicit operator InputAction(ConnectPipeData d) => new InputAction { type = InputActionType.ConnectPipe, connectPipe = d };
+    public static implicit operator InputAction(PlacePipeSphereData d) => new InputAction { type = InputActionType.PlacePipeSphere, placePipeSphere = d };
+    public static implicit operator InputAction(RemovePipeData d) => new InputAction { type = InputActionType.RemovePipe, removePipe = d };
+    public static implicit operator InputAction(RemoveBrokenPipeData d) => new InputAction { type = InputActionType.RemoveBrokenPipe, removeBrokenPipe = d };
+    public static implicit operator InputAction(PlacePlatformData d) => new InputAction { type = InputActionType.PlacePlatform, placePlatform = d };
+    public static implicit operator InputAction(RemovePlatformData d) => new InputAction { type = InputActionType.RemovePlatform, removePlatform = d };
 }

@@ -13,4 +13,10 @@ public enum InputActionType : byte
     BuyItem,
     CycleGoalSinkInput,
     CollectSubstrate,
+    ConnectPipe,
+    PlacePipeSphere,
+    RemovePipe,
+    RemoveBrokenPipe,
+    PlacePlatform,
+    RemovePlatform,
 }

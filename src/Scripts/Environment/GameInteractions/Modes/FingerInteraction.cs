@@ -23,7 +23,7 @@ public class FingerInteraction : InteractionMode {
     }
     
     protected void UpdateInteractionUI() {
-        if (_highlighted != null && _highlighted.GetComponent<IInteractable>() != null) {
+        if (_highlighted != null && _highlighted.GetComponent<IInteractable>() != null && _highlighted.GetComponent<IInteractable>().IsInteractable(this)) {
             var interact = _highlighted.GetComponent<IInteractable>();
             if (interact != null && interact.IsInteractable(this)) {
                 interact.GetPrimaryVerb(out var verb, out bool valid);

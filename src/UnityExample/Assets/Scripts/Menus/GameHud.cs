@@ -84,6 +84,8 @@ public class GameHud : MonoBehaviour {
         var values = Enum.GetValues(typeof(InventoryItemPrototypeId));
         foreach (InventoryItemPrototypeId item in values) {
             if (item == InventoryItemPrototypeId.MAX_VALUE || !root.data.inventory.getSeen(item)) {
+                var unseen = inventoryListElement.Q<InventoryItemElement>($"{item}-item");
+                if (unseen != null) inventoryListElement.Remove(unseen); // a loaded save may not have seen it
                 continue;
             }
             var element = inventoryListElement.Q<InventoryItemElement>($"{item}-item");
