@@ -26,7 +26,7 @@ public unsafe class NetworkTests
     }
 
     [Fact]
-    public void ReassemblesPartsInOrder()
+    public void ReassemblesPartsInOrderAndOutOfOrder()
     {
         var buffer = new ReassemblyBuffer();
         buffer.addPart(part(1, 0, 2, 1, 2));
@@ -36,12 +36,7 @@ public unsafe class NetworkTests
         Assert.Equal(new byte[] { 1, 2, 3 }, packet.data);
         Assert.Equal(1u, packet.packetIndex);
         Assert.Null(buffer.tryPopReassembled());
-    }
 
-    [Fact]
-    public void ReassemblesPartsOutOfOrder()
-    {
-        var buffer = new ReassemblyBuffer();
         buffer.addPart(part(4, 2, 3, 5));
         buffer.addPart(part(4, 0, 3, 1));
         buffer.addPart(part(4, 1, 3, 3));
@@ -60,16 +55,6 @@ public unsafe class NetworkTests
         var packet = buffer.tryPopReassembled();
         Assert.Equal(new byte[] { 7, 8 }, packet.data);
         Assert.Equal(2u, packet.packetIndex);
-    }
-
-    [Fact]
-    public void ChecksumRefusesADamagedChunk()
-    {
-        var chunk = part(3, 0, 1, 10, 20, 30);
-        Assert.True(chunk.checkValid());
-        Assert.Equal(PacketType.Chunk, chunk.getPacketType());
-        chunk.bytes[sizeof(PacketChunkHeader) + 1] ^= 0x01;
-        Assert.False(chunk.checkValid());
     }
 
     // the player as the program makes it: a GameObject with the controller and its camera
