@@ -25,10 +25,7 @@ namespace UnityEngine
         // ---- game side ----
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !heldLastFrame.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && heldLastFrame.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static Vector2 mouseScrollDelta { get; private set; }
 
         public static float GetAxis(string axisName)
@@ -43,7 +40,6 @@ namespace UnityEngine
                 _ => 0f,
             };
         }
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
     }
 
     public enum CursorLockMode { None, Locked, Confined }

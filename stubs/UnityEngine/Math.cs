@@ -59,7 +59,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => new(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        public static Vector3 Project(Vector3 v, Vector3 n) { float s = Dot(n, n); return s < 1e-15f ? zero : n * (Dot(v, n) / s); }
 
         public override bool Equals(object o) => o is Vector3 v && v.x == x && v.y == y && v.z == z;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
@@ -101,13 +100,6 @@ namespace UnityEngine
         {
             float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
             return q.IsIdentity ? q : n == 0f ? identity : new(-q.x / n, -q.y / n, -q.z / n, q.w / n);
-        }
-
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            axis = axis.normalized;
-            double h = angle * Math.PI / 360.0, s = Math.Sin(h);
-            return new((float)(axis.x * s), (float)(axis.y * s), (float)(axis.z * s), (float)Math.Cos(h));
         }
 
         // applied Z first, then X, then Y
@@ -185,7 +177,6 @@ namespace UnityEngine
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
-        public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1754944e-38f * 8f);
     }
 
     public struct Color
@@ -193,10 +184,7 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color red => new(1f, 0f, 0f);
-        public static Color green => new(0f, 1f, 0f);
-        public static Color blue => new(0f, 0f, 1f);
         public static Color white => new(1f, 1f, 1f);
-        public static Color black => new(0f, 0f, 0f);
         public static Color clear => new(0f, 0f, 0f, 0f);
         public static Color Lerp(Color x, Color y, float t)
         {
@@ -243,7 +231,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new();
-        public static void InitState(int seed) => rng = new System.Random(seed);
         public static float value => (float)rng.NextDouble();
         /// <summary>max exclusive (min when max &lt;= min)</summary>
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);

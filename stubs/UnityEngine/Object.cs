@@ -299,7 +299,6 @@ namespace UnityEngine
             get => _enabled;
             set { if (_enabled == value) return; _enabled = value; Engine.Refresh(this); }
         }
-        public bool isActiveAndEnabled => enabledState;
     }
 
     public class MonoBehaviour : Behaviour { }

@@ -71,7 +71,6 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
         internal abstract bool Cast(Vector3 origin, Vector3 dir, float radius, out float distance, out Vector3 normal);
         internal abstract bool Overlaps(Vector3 p, float radius);
     }
@@ -157,17 +156,14 @@ namespace UnityEngine
     /// <summary>Holds its values; nothing is simulated.</summary>
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity;
+        public Vector3 velocity;
         public RigidbodyConstraints constraints;
-        public bool isKinematic, useGravity = true;
-        public float mass = 1f;
     }
 
     public class Joint : Component
     {
         public Vector3 axis = Vector3.right;
         public float connectedMassScale = 1f;
-        public Rigidbody connectedBody;
     }
 
     public class HingeJoint : Joint { }

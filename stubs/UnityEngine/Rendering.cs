@@ -18,10 +18,6 @@ namespace UnityEngine
         readonly Dictionary<string, Vector4> values = new();
         public void SetFloat(string name, float value) => values[name] = new Vector4(value, 0f, 0f, 0f);
         public void SetVector(string name, Vector4 value) => values[name] = value;
-        public void SetColor(string name, Color value) => values[name] = value;
-        public float GetFloat(string name) => values.TryGetValue(name, out var v) ? v.x : 0f;
-        public Vector4 GetVector(string name) => values.TryGetValue(name, out var v) ? v : default;
-        public void Clear() => values.Clear();
         internal void CopyFrom(MaterialPropertyBlock other)
         {
             values.Clear();
@@ -68,18 +64,13 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class Camera : Behaviour
-    {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
-    }
+    public class Camera : Behaviour { }
 
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new();
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is true;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
     }
 
     public class ParticleSystem : Component

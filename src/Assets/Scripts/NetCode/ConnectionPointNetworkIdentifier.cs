@@ -19,15 +19,10 @@ public unsafe struct ConnectionPointNetworkIdentifier
     public ConnectionPoint* tryGet(World world)
     {
         Prop* p = prop.tryGet(world);
-        if (p == null || nodeIndex >= p->nodeCount)
+        if (p == null)
         {
             return null;
         }
-        Node* node = world.tryGet(p->getNode(nodeIndex));
-        if (node == null || pointIndex >= node->connectionPointCount)
-        {
-            return null;
-        }
-        return world.tryGet(node->getConnectionPoint(pointIndex));
+        return world.tryGet(world.get(p->getNode(nodeIndex))->getConnectionPoint(pointIndex));
     }
 }
