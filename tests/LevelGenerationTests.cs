@@ -82,7 +82,7 @@ public unsafe class LevelGenerationTests : IDisposable
         Assert.Equal(25, generator.transform.childCount);
         foreach (Transform chunk in generator.transform)
         {
-            int x = Mathf.RoundToInt(chunk.position.x / 90f), z = Mathf.RoundToInt(chunk.position.z / 90f);
+            int x = (int)MathF.Round(chunk.position.x / 90f), z = (int)MathF.Round(chunk.position.z / 90f);
             Assert.Equal($"chunk_{z}_{x}", chunk.name);
             foreach (var side in new[] { "North", "East", "South", "West" })
             {
@@ -186,6 +186,6 @@ public unsafe class LevelGenerationTests : IDisposable
         var compass = new GameObject("Compass").AddComponent<RandomCompassRotationOnStart>();
         compass.transform.localEulerAngles = new Vector3(0, 45, 0);
         compass.Rotate();
-        Assert.Equal(0, Mathf.RoundToInt(compass.transform.localEulerAngles.y) % 90);
+        Assert.Equal(0, (int)MathF.Round(compass.transform.localEulerAngles.y) % 90);
     }
 }

@@ -27,7 +27,7 @@ public unsafe class MenuAndSaveTests : IDisposable
         Directory.CreateDirectory(Path.Join(home, "Documents"));
         Environment.SetEnvironmentVariable("HOME", home);
         Time.fixedDeltaTime = 1f / 60f;
-        Application.logMessageReceived += record;
+        Application.logMessageReceivedThreaded += record;
     }
 
     void record(string text, string stackTrace, LogType type) => log.Add(text);
@@ -40,7 +40,7 @@ public unsafe class MenuAndSaveTests : IDisposable
             typeof(SystemHolder).GetMethod("logMessageReceivedThreadedCallback", BindingFlags.NonPublic | BindingFlags.Static));
         foreach (var awake in log.Where(l => l == "SYSTEM HOLDER AWAKE"))
             Application.logMessageReceivedThreaded -= (Application.LogCallback)fatal;
-        Application.logMessageReceived -= record;
+        Application.logMessageReceivedThreaded -= record;
         SystemHolder.instance = null;
         Time.fixedDeltaTime = oldStep;
         Environment.SetEnvironmentVariable("HOME", oldHome);
@@ -263,12 +263,12 @@ public unsafe class MenuAndSaveTests : IDisposable
         Assert.Equal(0, exitCode);
         string[] screens = output.Split("== MainMenu").Skip(1).Select(s => s.Split("== ")[0]).ToArray();
         Assert.Equal(2, screens.Length); // nothing after Quit
-        Assert.Contains("Label #status \"Hosting multiplayer server\"", screens[0]);
+        Assert.Contains("Label #status .hudtext-large \"Hosting multiplayer server\"", screens[0]);
         Assert.Contains("Button #stophosting", screens[0]);
         Assert.DoesNotContain("Button #host", screens[0]);
         Assert.DoesNotContain("Button #restart", screens[0]);
         Assert.Contains("SERVER worker end", output);
-        Assert.Contains("Label #status \"Connected to server at 127.0.0.1\"", screens[1]);
+        Assert.Contains("Label #status .hudtext-large \"Connected to server at 127.0.0.1\"", screens[1]);
         Assert.Contains("Button #disconnect", screens[1]);
         Assert.DoesNotContain("Button #load", screens[1]);
         Assert.DoesNotContain("TextField #ip", screens[1]);

@@ -22,7 +22,7 @@ public unsafe class ModeTests
 
     static ModeTests()
     {
-        Application.logMessageReceived += (text, stack, type) =>
+        Application.logMessageReceivedThreaded += (text, stack, type) =>
         {
             if (type is LogType.Error or LogType.Exception or LogType.Assert) errors.Add(text + "\n" + stack);
         };
@@ -122,8 +122,8 @@ public unsafe class ModeTests
     void look(float x, float y, float z)
     {
         var d = new Vector3(x, y, z) - player.characterCamera.transform.position;
-        float pitch = -MathF.Atan2(d.y, MathF.Sqrt(d.x * d.x + d.z * d.z)) * Mathf.Rad2Deg;
-        player.teleport(player.transform.position, new Vector3(pitch, MathF.Atan2(d.x, d.z) * Mathf.Rad2Deg, 0f));
+        float pitch = -MathF.Atan2(d.y, MathF.Sqrt(d.x * d.x + d.z * d.z)) * 180f / MathF.PI;
+        player.teleport(player.transform.position, new Vector3(pitch, MathF.Atan2(d.x, d.z) * 180f / MathF.PI, 0f));
         frames(2);
     }
 

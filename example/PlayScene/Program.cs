@@ -230,6 +230,14 @@ public static class Program
                 case "hold": Input.SetKey(Key(w[1]), true); break;
                 case "release": Input.SetKey(Key(w[1]), false); break;
                 case "scroll": Input.SetMouseScrollDelta(new Vector2(0f, F(w[1]))); Engine.Frame(); break;
+                case "mouse":
+                    (float dx, float dy) = (F(w[1]), F(w[2]));
+                    Input.SetAxis("Mouse X", dx);
+                    Input.SetAxis("Mouse Y", dy);
+                    Engine.Frame();
+                    Input.SetAxis("Mouse X", 0f);
+                    Input.SetAxis("Mouse Y", 0f);
+                    break;
                 case "look":
                     {
                         // FirstPersonController.teleport takes the camera's pitch and the body's yaw
@@ -246,7 +254,9 @@ public static class Program
                 case "click":
                     {
                         var name = line.Trim().Substring(5).Trim();
-                        var buttons = documents.SelectMany(d => d.rootVisualElement.Query<Button>().ToList()).ToList();
+                        // only what is shown: no display None on the button or above it
+                        var buttons = documents.SelectMany(d => d.rootVisualElement.Query<Button>().ToList())
+                            .Where(b => !Ancestry(b).Any(e => e.style.display.value == DisplayStyle.None)).ToList();
                         var button = buttons.FirstOrDefault(b => b.name == name)
                             ?? buttons.FirstOrDefault(b => string.IsNullOrEmpty(b.name) && b.text == name);
                         if (button == null) { Console.WriteLine("no button " + name); break; }
@@ -262,6 +272,9 @@ public static class Program
                         break;
                     }
                 case "call": Call(w[1], w[2]); break;
+                case "tree":
+                    foreach (var o in Object.FindObjectsOfType<GameObject>(true).Where(o => o.name == w[1])) Tree(o.transform, 0);
+                    break;
                 case "screen":
                     foreach (var document in documents)
                     {
@@ -294,6 +307,22 @@ public static class Program
             return;
         }
         Console.WriteLine("no method " + objectName + "." + methodName);
+    }
+
+    // The host's hierarchy view: an object a line, then its children indented.
+    static void Tree(Transform t, int depth)
+    {
+        var o = t.gameObject;
+        var mesh = o.GetComponent<MeshFilter>()?.sharedMesh;
+        Console.WriteLine(new string(' ', depth * 2) + o.name + (o.activeSelf ? " active" : " inactive") + " at " + t.position
+            + " rot " + t.eulerAngles + (mesh != null ? " mesh " + mesh.name : "")
+            + string.Concat(o.GetComponents<Component>().Where(c => c is not Transform).Select(c => " " + c.GetType().Name)));
+        for (int i = 0; i < t.childCount; i++) Tree(t.GetChild(i), depth + 1);
+    }
+
+    static IEnumerable<VisualElement> Ancestry(VisualElement e)
+    {
+        for (; e != null; e = e.parent) yield return e;
     }
 
     static KeyCode Key(string name) => Enum.Parse<KeyCode>(name, true);

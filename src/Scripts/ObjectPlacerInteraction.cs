@@ -46,13 +46,13 @@ public class ObjectPlacerInteraction : InteractionMode
     {
         Debug.Log("PlaceObjectMode activated");
         base.ActivateMode();
-        hologramInstance.GetComponentInChildren<HologramProp>(true).SpawnHologram(currentlyPlacing);
+        hologramInstance.GetComponentInChildren<HologramProp>().SpawnHologram(currentlyPlacing);
     }
 
     public override void DeactivateMode()
     {
         base.DeactivateMode();
-        hologramInstance.GetComponentInChildren<HologramProp>(true).DestroyHologram();
+        hologramInstance.GetComponentInChildren<HologramProp>().DestroyHologram();
         base.enabled = false;
     }
 
@@ -88,7 +88,7 @@ public class ObjectPlacerInteraction : InteractionMode
         }
         Utils.PlacementInfo attachSurfaceAtCursor = Utils.GetAttachSurfaceAtCursor(maxPlacementDistance);
         gameHud.ChangeLeftClickPrompt(flag ? "Place" : "Can't afford", attachSurfaceAtCursor.valid && flag);
-        hologramInstance.GetComponentInChildren<HologramProp>(true).SetState(flag);
+        hologramInstance.GetComponentInChildren<HologramProp>().SetState(flag);
         if (!attachSurfaceAtCursor.valid)
         {
             gameHud.ChangeLeftClickPrompt("Can't place here", enabled: false);

@@ -55,7 +55,6 @@ namespace UnityEngine.UIElements
                     case "name": e.name = v; break;
                     case "text" when e is TextElement t: t.text = v; break;
                     case "value" when e is TextField f: f.value = v; break;
-                    case "label" when e is TextField f: f.label = v; break;
                     case "class":
                         foreach (var c in v.Split(' ', StringSplitOptions.RemoveEmptyEntries)) e.AddToClassList(c);
                         break;
@@ -95,7 +94,7 @@ namespace UnityEngine.UIElements
     public static class UIRenderer
     {
         /// <summary>One visible element a line (display None hides it and its subtree), indented two spaces
-        /// a level: type name, #name if named, and the quoted text of text elements (value of text fields).</summary>
+        /// a level: type name, #name if named, its classes (.name each), and the quoted text of text elements (value of text fields).</summary>
         public static string Dump(VisualElement root)
         {
             var sb = new StringBuilder();
@@ -108,6 +107,7 @@ namespace UnityEngine.UIElements
             if (e == null || e.style.display.value == DisplayStyle.None) return;
             sb.Append(' ', depth * 2).Append(e.GetType().Name);
             if (!string.IsNullOrEmpty(e.name)) sb.Append(" #").Append(e.name);
+            foreach (var c in e.classes) sb.Append(" .").Append(c);
             if (e is TextElement t) sb.Append(" \"").Append(t.text).Append('"');
             if (e is TextField f) sb.Append(" [").Append(f.value).Append(']');
             sb.Append('\n');

@@ -85,7 +85,7 @@ namespace UnityEngine.UIElements
         }
 
         internal readonly List<VisualElement> children = new();
-        readonly HashSet<string> classes = new();
+        internal readonly List<string> classes = new();
         readonly InlineStyle inlineStyle = new();
 
         public string name { get; set; }
@@ -116,7 +116,7 @@ namespace UnityEngine.UIElements
             children.Clear();
         }
 
-        public void AddToClassList(string className) => classes.Add(className);
+        public void AddToClassList(string className) { if (!classes.Contains(className)) classes.Add(className); }
         public void RemoveFromClassList(string className) => classes.Remove(className);
         public bool ClassListContains(string className) => classes.Contains(className);
 
@@ -150,12 +150,8 @@ namespace UnityEngine.UIElements
 
     public class TextField : VisualElement
     {
-        public string label { get; set; }
         public string value { get; set; } = "";
     }
 
-    public class UxmlFactory<TCreatedType> where TCreatedType : VisualElement, new()
-    {
-        public virtual TCreatedType Create() => new TCreatedType();
-    }
+    public class UxmlFactory<TCreatedType> where TCreatedType : VisualElement, new() { }
 }

@@ -229,8 +229,7 @@ namespace UnityEngine
         public static float time => (float)now;
         public static float deltaTime => fixedDeltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; private set; }
-        internal static void Advance() { now += fixedDeltaTime; frameCount++; }
+        internal static void Advance() => now += fixedDeltaTime;
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -238,12 +237,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(LogType.Log, message, "");
-        public static void LogWarning(object message) => Write(LogType.Warning, message, "");
         public static void LogError(object message) => Write(LogType.Error, message, new StackTrace(1, true).ToString());
         public static void LogException(Exception exception) =>
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.ToString());
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", new StackTrace(1, true).ToString()); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, new StackTrace(1, true).ToString()); }
 
         static void Write(LogType type, object message, string stackTrace)
         {
@@ -257,18 +253,15 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceivedThreaded;
-        public static event LogCallback logMessageReceived;
         static readonly CancellationTokenSource exit = new();
 
         public static bool isEditor => false;
-        public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static CancellationToken exitCancellationToken => exit.Token;
 
         internal static void Raise(string condition, string stackTrace, LogType type)
         {
             logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
-            logMessageReceived?.Invoke(condition, stackTrace, type);
         }
 
         /// <summary>Cancels exitCancellationToken (its registrations run), flushes output and ends the process.</summary>

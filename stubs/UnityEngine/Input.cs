@@ -5,41 +5,30 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new(), heldLastFrame = new();
+        static readonly HashSet<KeyCode> held = new(), pressedThisFrame = new();
         static readonly Dictionary<string, float> axes = new();
 
         // ---- host side ----
-        public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
-        /// <summary>Stays at this value until set again (Horizontal/Vertical follow the arrow and WASD keys while unset).</summary>
+        /// <summary>A key that goes down counts as pressed (GetKeyDown) until the end of the next frame.</summary>
+        public static void SetKey(KeyCode key, bool down) { if (!down) held.Remove(key); else if (held.Add(key)) pressedThisFrame.Add(key); }
+        /// <summary>Stays at this value until set again.</summary>
         public static void SetAxis(string name, float value) => axes[name] = value;
         /// <summary>Reset to zero at the end of each frame.</summary>
         public static void SetMouseScrollDelta(Vector2 delta) => mouseScrollDelta = delta;
 
         internal static void EndFrame()
         {
-            heldLastFrame.Clear();
-            heldLastFrame.UnionWith(held);
+            pressedThisFrame.Clear();
             mouseScrollDelta = Vector2.zero;
         }
 
         // ---- game side ----
         public static bool GetKey(KeyCode key) => held.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !heldLastFrame.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => pressedThisFrame.Contains(key);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static Vector2 mouseScrollDelta { get; private set; }
 
-        public static float GetAxis(string axisName)
-        {
-            if (axes.TryGetValue(axisName, out var v)) return v;
-            float Keys(KeyCode plus, KeyCode plus2, KeyCode minus, KeyCode minus2) =>
-                (GetKey(plus) || GetKey(plus2) ? 1f : 0f) - (GetKey(minus) || GetKey(minus2) ? 1f : 0f);
-            return axisName switch
-            {
-                "Horizontal" => Keys(KeyCode.D, KeyCode.RightArrow, KeyCode.A, KeyCode.LeftArrow),
-                "Vertical" => Keys(KeyCode.W, KeyCode.UpArrow, KeyCode.S, KeyCode.DownArrow),
-                _ => 0f,
-            };
-        }
+        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
     }
 
     public enum CursorLockMode { None, Locked, Confined }

@@ -255,11 +255,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in components) if (c is T t && !c.destroyed) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
-        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
         public T[] GetComponents<T>() { var l = new List<T>(); Collect(l, false, false); return l.ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(l, true, includeInactive); return l.Count > 0 ? l[0] : default; }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(l, true, includeInactive); return l.ToArray(); }
-        public T GetComponentInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
         {
             for (var t = transform; t != null; t = t.parent)
                 if (t.gameObject.GetComponent<T>() is T found) return found;
@@ -268,10 +267,11 @@ namespace UnityEngine
 
         internal void Collect<T>(List<T> into, bool children, bool includeInactive)
         {
-            // activeness counts from the queried object down (so prefab assets and objects under an inactive holder answer)
-            if (children && !includeInactive && !_activeSelf) return;
+            // the queried object is always searched; below it, objects not active in the hierarchy are skipped
             foreach (var c in components) if (c is T t && !c.destroyed) into.Add(t);
-            if (children) foreach (var child in transform.children) if (!child.destroyed) child.gameObject.Collect(into, true, includeInactive);
+            if (children)
+                foreach (var child in transform.children)
+                    if (!child.destroyed && (includeInactive || child.gameObject.activeInHierarchy)) child.gameObject.Collect(into, true, includeInactive);
         }
     }
 
@@ -284,11 +284,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
+        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component

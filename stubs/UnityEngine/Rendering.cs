@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Material() { }
-        public Material(Material source) { color = source.color; name = source.name; }
     }
 
     public class Mesh : Object { }
@@ -60,7 +59,7 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public float intensity = 1f, range = 10f;
+        public float intensity = 1f;
         public Color color = Color.white;
     }
 

@@ -1,5 +1,13 @@
 // Stand-in for Unity's Resources, not the real thing: loads the "Resources" folder beside the assembly;
-// prefabs are small XML files (see DESIGN.md "Prefab files"), other assets are blank objects named after their file.
+// other assets are blank objects named after their file. A prefab is a small XML file:
+//   <GameObject name="Root" active="true" position="x y z" rotation="euler x y z" scale="x y z" layer="0">
+//     <SomeComponent field="value"/>   (any other element adds the component of that type name)
+//     <GameObject name="Child"> ... </GameObject>
+//   </GameObject>
+// A component's attributes set its fields (or FormerlySerializedAs names, or settable properties): numbers, bools,
+// enums by member name, vectors as "x y z", strings; a reference is a '/'-path of object names from the prefab root
+// ('.' is the root), giving that object or its component of the field's type; arrays and lists are space-separated;
+// "res:PATH" loads another resource. A field left out keeps its default.
 using System;
 using System.Collections;
 using System.Collections.Generic;
