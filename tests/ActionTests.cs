@@ -193,12 +193,15 @@ public unsafe class ActionTests
     public void PlacingAPropPaysItsCraftCostOrALightUnitForTheLamp()
     {
         var world = new World();
-        world.data.inventory.setCount(Item.Obtainium, 100);
-        world.data.inventory.setCount(Item.LightUnit, 1);
+        var placeCauldron = new PlacePropWithCostData { propPrototypeId = Id.Cauldron, position = new Vector3(1, 0, 2), eulerRotation = new Vector3(0, 90, 0) };
+        world.data.inventory.setCount(Item.Obtainium, 100); // exactly the cost: not enough, as the placer counts it
+        apply(world, placeCauldron);
+        Assert.Equal(100, count(world, Item.Obtainium));
 
-        apply(world, new PlacePropWithCostData { propPrototypeId = Id.Cauldron, position = new Vector3(1, 0, 2), eulerRotation = new Vector3(0, 90, 0) },
-            new PlacePropWithCostData { propPrototypeId = Id.PlaceableLamp, position = new Vector3(5, 0, 0) });
-        Assert.Equal(0, count(world, Item.Obtainium));
+        world.data.inventory.setCount(Item.Obtainium, 101);
+        world.data.inventory.setCount(Item.LightUnit, 1);
+        apply(world, placeCauldron, new PlacePropWithCostData { propPrototypeId = Id.PlaceableLamp, position = new Vector3(5, 0, 0) });
+        Assert.Equal(1, count(world, Item.Obtainium));
         Assert.Equal(0, count(world, Item.LightUnit));
         Prop* cauldron = world.props.slabs.get(0);
         Assert.Equal(Id.Cauldron, cauldron->prototypeId);

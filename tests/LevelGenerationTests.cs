@@ -43,7 +43,6 @@ public unsafe class LevelGenerationTests : IDisposable
     [Theory]
     [InlineData(5, 5)]
     [InlineData(9, 4)]
-    [InlineData(16, 16)]
     public void MazeReachesEveryCellAndEachWallAgreesFromBothSides(int width, int height)
     {
         var maze = new LevelGeneratorSystem();

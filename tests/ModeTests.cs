@@ -198,7 +198,7 @@ public unsafe class ModeTests
     }
 
     [Fact]
-    public void ObjectPlacerPlacesFromATriggerRemovesWithRefundAndRefusesWithoutObtainium()
+    public void ObjectPlacerPlacesFromATriggerRemovesWithRefundAndRefusesAtTheExactCost()
     {
         load(() =>
         {
@@ -232,11 +232,59 @@ public unsafe class ModeTests
         Assert.Empty(all(Id.Cauldron));
         Assert.Equal(150, count(Item.Obtainium));
 
-        world.data.inventory.setCount(Item.Obtainium, 0);
+        world.data.inventory.setCount(Item.Obtainium, 100); // exactly the cost: the placer asks for more
         look(3f, 0f, 4f);
         Assert.Equal("Can't afford", prompt());
         press(KeyCode.Mouse0);
         Assert.Empty(all(Id.Cauldron));
+    }
+
+    [Fact]
+    public void PipeToolConnectsASourceToAMachineAndTheFluidReachesIt()
+    {
+        load(() =>
+        {
+            prop<PropBehaviour>(Id.SourceAether, new Vector3(-3f, 0f, 5f)); // its output point at (-1.9, 1, 5)
+            prop<PropBehaviour>(Id.Refinery, new Vector3(3f, 0f, 5f)); // its Aether input at (1.9, 1, 5)
+        });
+        world.data.inventory.setCount(Item.Obtainium, 10);
+        press(KeyCode.Alpha2);
+        look(-1.9f, 1f, 5f);
+        Assert.Equal("Start pipe", prompt());
+        press(KeyCode.Mouse0);
+        look(1.9f, 1f, 5f);
+        Assert.Equal("Connect pipe (4 Obtainium)", prompt());
+        press(KeyCode.Mouse0);
+        frames(2);
+        Prop* refinery = world.get(all(Id.Refinery).Single());
+        ConnectionPoint* input = world.get(TestWorld.pointOf(world, refinery, 0, 0));
+        Assert.True(input->satisfied);
+        Assert.Equal(FluidPrototypeId.Aether, input->currentItemType);
+        Assert.Equal(6, count(Item.Obtainium));
+    }
+
+    [Fact]
+    public void PlatformToolPlacesATwoPlatformSegment()
+    {
+        load(() => research(ResearchId.Platforms, -10f));
+        unlock();
+        world.data.inventory.setCount(Item.Platform, 2);
+        press(KeyCode.Alpha7);
+        Assert.Equal("Platform manipulation mode", modeName);
+        look(0f, 0f, 4f);
+        Assert.Equal("LMB: start platform", prompt());
+        press(KeyCode.Mouse0);
+        look(3f, 0f, 6f);
+        Assert.Equal("LMB: place platform", prompt());
+        press(KeyCode.Mouse0);
+        var platforms = all(Id.Platform).Select(h => (IntPtr)world.get(h)).OrderBy(p => ((Prop*)p)->position.x).ToArray();
+        Assert.Equal(2, platforms.Length);
+        Prop* first = (Prop*)platforms[0], second = (Prop*)platforms[1];
+        Assert.Equal((0f, 4f), ((float)Math.Round(first->position.x, 2), (float)Math.Round(first->position.z, 2)));
+        Assert.Equal((3f, 6f), ((float)Math.Round(second->position.x, 2), (float)Math.Round(second->position.z, 2)));
+        Assert.Equal(second->getHandleToSelf(), first->data.platform.next);
+        Assert.Equal(first->getHandleToSelf(), second->data.platform.previous);
+        Assert.Equal(0, count(Item.Platform));
     }
 
     [Fact]
@@ -332,9 +380,12 @@ public unsafe class ModeTests
     {
         load(() =>
         {
+            research(ResearchId.MachineMoving, -10f);
             prop<PropBehaviour>(Id.CollectableHackSpike, new Vector3(0f, 0f, 3f));
             prop<PropBehaviour>(Id.SourceSpark, new Vector3(-4.1f, 0f, 3f)); // its output point at (-3, 1, 3)
+            prop<PropBehaviour>(Id.Cauldron, new Vector3(4f, 0f, 4.1f)); // its grab handle at (4, 1, 3)
         });
+        unlock();
         press(KeyCode.Alpha9);
         Assert.Equal("Super interaction mode", modeName);
         look(0f, 0.25f, 3f);
@@ -348,5 +399,13 @@ public unsafe class ModeTests
         press(KeyCode.Mouse0);
         Assert.Equal("Pipe manipulation mode", modeName);
         Assert.True(Object.FindObjectOfType<PipeInteraction>().cameFromSuperTool);
+
+        press(KeyCode.Mouse1); // cancels the pipe, and the pipe tool hands back
+        press(KeyCode.Alpha9);
+        look(4f, 1f, 3f);
+        Assert.Equal("Move (Cauldron)", prompt());
+        press(KeyCode.Mouse0);
+        Assert.Equal("Move Machine mode", modeName);
+        Assert.Equal("Cancel placement", prompt("prompt-right-click"));
     }
 }

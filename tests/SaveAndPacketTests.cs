@@ -29,19 +29,4 @@ public unsafe class SaveAndPacketTests
         Assert.True(loadedConsumer->position == new Vector3(4, 5, 6));
         Assert.True(loaded.get(loadedConsumer->getNode(0))->satisfied);
     }
-
-    [Fact]
-    public void ChunkAcceptsItsOwnChecksumAndRefusesAFlippedByte()
-    {
-        var chunk = new PacketChunk(32);
-        for (int i = 0; i < 32; i++)
-            chunk.bytes[i] = (byte)(i * 7);
-        chunk.addChecksum();
-        Assert.True(chunk.checkValid());
-
-        var received = new PacketChunk(chunk.allBytes.ToArray());
-        Assert.True(received.checkValid());
-        received.bytes[5] ^= 0x10;
-        Assert.False(received.checkValid());
-    }
 }

@@ -145,10 +145,11 @@ public static class Program
 
     static void PlaceProps()
     {
-        // the cryo storage chamber: a hack spike behind a secret compartment, then two hack spike doors
+        // the cryo storage chamber: a hack spike behind a secret compartment, then two hack spike doors with decontamination between
         Prop<CollectableItemBehavior>(Id.CollectableHackSpike, -4f, -24f, c => c.editorOnly_givenItem = Item.HackSpike);
         Box("SecretCompartment", new Vector3(-3.4f, 0.75f, -24f), new Vector3(0.2f, 1.5f, 1.5f)).AddComponent<SecretCompartment>();
         Prop(Id.DoorSingleItem, 0f, -18f);
+        Prop<CollectableItemBehavior>(Id.CollectableHackSpike, -2f, -16f, c => c.editorOnly_givenItem = Item.HackSpike); // for the second door
         Prop(Id.DoorSingleItem, 0f, -14f);
 
         // local access: a broken pipe to clear, then a pipe puzzle to mend from the source behind it; loot around them
@@ -162,12 +163,12 @@ public static class Program
         Prop<JunkObjectBehavior>(Id.JunkObject, -8f, -6f, j =>
             (j.editorOnly_givenItem, j.editorOnly_neededItem, j.editorOnly_meshIndex) = (Item.Scrap, Item.DisintegratorCharge, 0));
 
-        // workshop: recycler, vending machine, a trigger that starts placing a cauldron and the obtainium to pay for it
+        // workshop: recycler, vending machine, a trigger that starts placing a cauldron, and obtainium for it, the spikes, modules and pipes
         Prop(Id.Recycler, 4f, 0f);
         Prop(Id.VendingMachine, 8f, 0f);
         var trigger = Box("PlacementModeTrigger", new Vector3(11f, 1f, 0f), Vector3.one * 0.5f).AddComponent<PlacementModeTrigger>();
         (trigger.whatToPlace, trigger.enablingResearch) = (Id.Cauldron, ResearchId.Base);
-        Prop<CollectableItemBehavior>(Id.CollectableGeneric, 6f, 3f, c => (c.editorOnly_givenItem, c.editorOnly_amount) = (Item.Obtainium, 40));
+        Prop<CollectableItemBehavior>(Id.CollectableGeneric, 6f, 3f, c => (c.editorOnly_givenItem, c.editorOnly_amount) = (Item.Obtainium, 100));
 
         // tech: the substrate maker and two more substrates, a row of research nodes (what their inputs need) and sources to feed them
         Prop(Id.SubstrateMaker, -16f, 8f);
@@ -182,6 +183,7 @@ public static class Program
         Research(ResearchId.OrganicsProcessing, -11f, 18f, Fluid.Aether);
         Research(ResearchId.PowerCellManufacture, -11f, 21f, Fluid.Matter, Fluid.Spark);
         Prop(Id.SourceSpark, -6f, 3f);
+        Prop(Id.SourceMatter, -6f, 8f);
         Prop(Id.SourceFlux, -6f, 13f);
 
         // a source feeding a machine (Aether into the refinery, Matter out) that feeds an overclocker by the substrate maker
@@ -192,12 +194,18 @@ public static class Program
         // the other ship systems, a pair of teleport pads powered by Spark, and the big door
         Prop(Id.MachineMaker, 18f, 12f);
         Prop(Id.LifeSupport, 18f, -12f);
+        Prop(Id.SourceSpark, 12f, -16f); // and an overclocker by life support to feed from it
+        Prop<EndGoalSinkBehaviour>(Id.EndGoalSink, 14f, -12f, s => s.editorOnly_startingInput = Fluid.Spark);
         foreach (var (x, z) in new[] { (22f, 22f), (-22f, -22f) })
         {
             Prop<TeleportPadBehavior>(Id.TeleportPad, x, z, p =>
                 (p.editorOnly_group, p.editorOnly_fluidRequired) = (0, Fluid.Spark));
         }
         Prop(Id.DoorGarageItem, 0f, 28f);
+
+        // two more hack spike doors to explore beyond, beside the big door
+        Prop(Id.DoorSingleItem, -8f, 26f);
+        Prop(Id.DoorSingleItem, 8f, 26f);
     }
 
     // A research node: its research and, in order, the fluids its input points need (none: the substrate alone unlocks it).

@@ -78,7 +78,9 @@ public class InputActionManager
         // the lamp costs a light unit, everything else its craft cost in obtainium
         var costItem = data.propPrototypeId == PropPrototypeId.PlaceableLamp ? InventoryItemPrototypeId.LightUnit : InventoryItemPrototypeId.Obtainium;
         var cost = data.propPrototypeId == PropPrototypeId.PlaceableLamp ? 1 : prototype.craftCost;
-        if (world.data.inventory.getCount(costItem) < cost)
+        int have = world.data.inventory.getCount(costItem);
+        // obtainium is enough only above the cost, as the placer's HUD and PlacementModeTrigger count it
+        if (costItem == InventoryItemPrototypeId.Obtainium ? have <= cost : have < cost)
         {
             return;
         }

@@ -59,8 +59,17 @@ public static unsafe class PlatformLogic
             return;
         }
         world.data.inventory.adjustCount(InventoryItemPrototypeId.Platform, -cost);
-        PropHandle aHandle = a != null ? a->getHandleToSelf() : make(world, data.start);
-        PropHandle bHandle = b != null ? b->getHandleToSelf() : make(world, data.end);
+        // the handles first: making a platform may grow the props slab and move a and b
+        PropHandle aHandle = a != null ? a->getHandleToSelf() : PropHandle.Null;
+        PropHandle bHandle = b != null ? b->getHandleToSelf() : PropHandle.Null;
+        if (a == null)
+        {
+            aHandle = make(world, data.start);
+        }
+        if (b == null)
+        {
+            bHandle = make(world, data.end);
+        }
         a = world.get(aHandle);
         b = world.get(bHandle);
         if (hasNext(world, a))
