@@ -277,9 +277,9 @@ public unsafe class ModeTests
         look(3f, 0f, 6f);
         Assert.Equal("LMB: place platform", prompt());
         press(KeyCode.Mouse0);
-        var platforms = all(Id.Platform).Select(h => (IntPtr)world.get(h)).OrderBy(p => ((Prop*)p)->position.x).ToArray();
-        Assert.Equal(2, platforms.Length);
-        Prop* first = (Prop*)platforms[0], second = (Prop*)platforms[1];
+        var platforms = all(Id.Platform);
+        Assert.Equal(2, platforms.Count);
+        Prop* first = world.get(platforms[0]), second = world.get(platforms[1]);
         Assert.Equal((0f, 4f), ((float)Math.Round(first->position.x, 2), (float)Math.Round(first->position.z, 2)));
         Assert.Equal((3f, 6f), ((float)Math.Round(second->position.x, 2), (float)Math.Round(second->position.z, 2)));
         Assert.Equal(second->getHandleToSelf(), first->data.platform.next);

@@ -239,13 +239,15 @@ public static class Program
                 case "release": Input.SetKey(Key(w[1]), false); break;
                 case "scroll": Input.SetMouseScrollDelta(new Vector2(0f, F(w[1]))); Engine.Frame(); break;
                 case "mouse":
-                    (float dx, float dy) = (F(w[1]), F(w[2]));
-                    Input.SetAxis("Mouse X", dx);
-                    Input.SetAxis("Mouse Y", dy);
-                    Engine.Frame();
-                    Input.SetAxis("Mouse X", 0f);
-                    Input.SetAxis("Mouse Y", 0f);
-                    break;
+                    {
+                        (float dx, float dy) = (F(w[1]), F(w[2]));
+                        Input.SetAxis("Mouse X", dx);
+                        Input.SetAxis("Mouse Y", dy);
+                        Engine.Frame();
+                        Input.SetAxis("Mouse X", 0f);
+                        Input.SetAxis("Mouse Y", 0f);
+                        break;
+                    }
                 case "look":
                     {
                         // FirstPersonController.teleport takes the camera's pitch and the body's yaw
