@@ -312,6 +312,7 @@ public unsafe class ModeTests
         look(2f, 1f, 3f);
         Assert.Equal("Move (Cauldron)", prompt());
         press(KeyCode.Mouse0);
+        Assert.IsType<HologramProp>(Assert.Single(Object.FindObjectOfType<MoveObjectInteraction>().hologramInstance.GetComponentsInChildren<MonoBehaviour>(true))); // the copy keeps no game script
         look(-2f, 0f, 2f);
         Assert.Equal("Place", prompt());
         press(KeyCode.Mouse0);

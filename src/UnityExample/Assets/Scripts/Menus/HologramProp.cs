@@ -17,7 +17,7 @@ public class HologramProp : MonoBehaviour {
         var holder = new GameObject();
         holder.SetActive(false);
         var child = Instantiate(holoPropPrefab, holder.transform);
-        foreach (var monoBeh in child.GetComponentsInChildren<MonoBehaviour>()) {
+        foreach (var monoBeh in child.GetComponentsInChildren<MonoBehaviour>(true)) {
             Destroy(monoBeh);
         }
         child.transform.SetParent(transform);
