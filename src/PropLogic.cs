@@ -703,7 +703,7 @@ public static class PropLogic
                 {
                     if (world.data.inventory.getCount(InventoryItemPrototypeId.DisintegratorCharge) > 0)
                     {
-                        for (var i = 0; i < prop->data.refreshable.storedAmount; i++)
+                        for (int i = 0, stored = prop->data.refreshable.storedAmount; i < stored; i++)
                         {
                             tryCollectItems(world, prop);
                         }
@@ -761,7 +761,7 @@ public static class PropLogic
 
     public static long getResearchPointsRequiredForNextSubstrate(World world)
     {
-        return getResearchPointsRequired(world.data.goalData.substratesClaimed + 1);
+        return getResearchPointsRequired(world.data.goalData.substratesClaimed);
     }
 
     public static int getTotalSubstratesAtCurrentResearchLevel(World world)
@@ -815,7 +815,7 @@ public static class PropLogic
 
         while (true)
         {
-            if (points < getResearchPointsRequired(costTotal))
+            if (costTotal >= Constants.substrateCosts.Length || points < getResearchPointsRequired(costTotal))
             {
                 break;
             }

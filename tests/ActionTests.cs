@@ -194,14 +194,14 @@ public unsafe class ActionTests
     {
         var world = new World();
         var placeCauldron = new PlacePropWithCostData { propPrototypeId = Id.Cauldron, position = new Vector3(1, 0, 2), eulerRotation = new Vector3(0, 90, 0) };
-        world.data.inventory.setCount(Item.Obtainium, 100); // exactly the cost: not enough, as the placer counts it
+        world.data.inventory.setCount(Item.Obtainium, 99);
         apply(world, placeCauldron);
-        Assert.Equal(100, count(world, Item.Obtainium));
+        Assert.Equal(99, count(world, Item.Obtainium));
 
-        world.data.inventory.setCount(Item.Obtainium, 101);
+        world.data.inventory.setCount(Item.Obtainium, 100); // exactly the cost is enough
         world.data.inventory.setCount(Item.LightUnit, 1);
         apply(world, placeCauldron, new PlacePropWithCostData { propPrototypeId = Id.PlaceableLamp, position = new Vector3(5, 0, 0) });
-        Assert.Equal(1, count(world, Item.Obtainium));
+        Assert.Equal(0, count(world, Item.Obtainium));
         Assert.Equal(0, count(world, Item.LightUnit));
         Prop* cauldron = world.props.slabs.get(0);
         Assert.Equal(Id.Cauldron, cauldron->prototypeId);
@@ -246,20 +246,24 @@ public unsafe class ActionTests
     }
 
     [Fact]
-    public void DisintegratingJunkUsesTheNeededItemAndALampGivesBackItsLightUnit()
+    public void DisintegratingJunkUsesTheNeededItemALampGivesBackItsLightUnitAndACrateAllItHolds()
     {
         var world = new World();
         Prop* junk = make(world, Id.JunkObject);
         (junk->data.junk.givenItem, junk->data.junk.neededItem) = (Item.Scrap, Item.DisintegratorCharge);
         Prop* lamp = make(world, Id.PlaceableLamp);
         var (junkId, lampId) = (idOf(junk), idOf(lamp));
-        world.data.inventory.setCount(Item.DisintegratorCharge, 1);
+        Prop* crate = make(world, Id.BoxCrate);
+        (crate->data.refreshable.givenItem, crate->data.refreshable.amountPerPull, crate->data.refreshable.storedAmount) = (Item.PowerCell, 1, 4);
+        var crateId = idOf(crate);
+        world.data.inventory.setCount(Item.DisintegratorCharge, 2);
 
-        apply(world, new DisintegrateData { prop = junkId }, new DisintegrateData { prop = lampId });
-        Assert.True(junkId.tryGet(world) == null && lampId.tryGet(world) == null);
+        apply(world, new DisintegrateData { prop = junkId }, new DisintegrateData { prop = lampId }, new DisintegrateData { prop = crateId });
+        Assert.True(junkId.tryGet(world) == null && lampId.tryGet(world) == null && crateId.tryGet(world) == null);
         Assert.Equal(0, count(world, Item.DisintegratorCharge));
-        Assert.Equal(1, count(world, Item.Scrap));
+        Assert.Equal(1 + 10, count(world, Item.Scrap)); // the crate's scrap too
         Assert.Equal(1, count(world, Item.LightUnit));
+        Assert.Equal(4, count(world, Item.PowerCell));
     }
 
     [Fact]

@@ -43,6 +43,7 @@ public unsafe class LevelGenerationTests : IDisposable
     [Theory]
     [InlineData(5, 5)]
     [InlineData(9, 4)]
+    [InlineData(8, 4)]
     public void MazeReachesEveryCellAndEachWallAgreesFromBothSides(int width, int height)
     {
         var maze = new LevelGeneratorSystem();
@@ -122,7 +123,11 @@ public unsafe class LevelGenerationTests : IDisposable
         var drawn = Enumerable.Range(0, 3).Select(_ => selector.DrawRandomTransform()).ToList();
         Assert.Equal(3, drawn.Distinct().Count());
         Assert.All(drawn, t => Assert.True(t.parent == a.transform || t.parent == b.transform));
-        Assert.Throws<IndexOutOfRangeException>(() => selector.DrawRandomTransform());
+        Assert.Null(selector.DrawRandomTransform());
+
+        string other = Guid.NewGuid().ToString();
+        deck(other, 0); // a deck with no points is empty from the start
+        Assert.Null(selectorOf(other, null).DrawRandomTransformWithTimes(0));
     }
 
     [Fact]
@@ -134,7 +139,7 @@ public unsafe class LevelGenerationTests : IDisposable
         var selector = selectorOf(type, null);
 
         Assert.NotSame(selector.DrawRandomTransformWithTimes(0).parent, selector.DrawRandomTransformWithTimes(0).parent);
-        Assert.Throws<IndexOutOfRangeException>(() => selector.DrawRandomTransformWithTimes(0));
+        Assert.Null(selector.DrawRandomTransformWithTimes(0));
         selector.DrawRandomTransformWithTimes(1);
         Assert.Equal(3, a.GetUndrawn() + b.GetUndrawn());
     }

@@ -198,18 +198,25 @@ public unsafe class ModeTests
     }
 
     [Fact]
-    public void ObjectPlacerPlacesFromATriggerRemovesWithRefundAndRefusesAtTheExactCost()
+    public void ObjectPlacerPlacesFromATriggerAtTheExactCostRemovesWithRefundAndRefusesBelowIt()
     {
+        PlacementModeTrigger trigger = null;
         load(() =>
         {
-            var trigger = new GameObject("PlacementModeTrigger");
-            trigger.transform.position = new Vector3(0f, 1f, 2f);
-            trigger.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
-            trigger.AddComponent<PlacementModeTrigger>().whatToPlace = Id.Cauldron;
+            var o = new GameObject("PlacementModeTrigger");
+            o.transform.position = new Vector3(0f, 1f, 2f);
+            o.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+            trigger = o.AddComponent<PlacementModeTrigger>();
+            (trigger.whatToPlace, trigger.availableObject, trigger.cantAffordGameObject) = (Id.Cauldron, new GameObject("Available"), new GameObject("CantAfford"));
         });
-        world.data.inventory.setCount(Item.Obtainium, 150);
         var placer = Object.FindObjectOfType<ObjectPlacerInteraction>();
+        world.data.inventory.setCount(Item.Obtainium, 50); // half the cauldron's cost
         look(0f, 1f, 2f);
+        Assert.Equal("", prompt());
+        Assert.True(trigger.cantAffordGameObject.activeSelf && !trigger.availableObject.activeSelf);
+        world.data.inventory.setCount(Item.Obtainium, 100); // exactly its cost
+        frames(1);
+        Assert.True(trigger.availableObject.activeSelf && !trigger.cantAffordGameObject.activeSelf);
         Assert.Equal("Start Placing", prompt());
         press(KeyCode.Mouse0);
         Assert.Equal("Object Placer mode", modeName);
@@ -224,15 +231,15 @@ public unsafe class ModeTests
         press(KeyCode.Mouse0);
         Prop* cauldron = world.get(all(Id.Cauldron).Single());
         Assert.True((cauldron->position - new Vector3(3f, 0f, 4f)).magnitude < 0.01f);
-        Assert.Equal(50, count(Item.Obtainium));
+        Assert.Equal(0, count(Item.Obtainium));
 
         look(3f, 1f, 4f);
         Assert.Equal("Remove", prompt("prompt-right-click"));
         press(KeyCode.Mouse1);
         Assert.Empty(all(Id.Cauldron));
-        Assert.Equal(150, count(Item.Obtainium));
+        Assert.Equal(100, count(Item.Obtainium));
 
-        world.data.inventory.setCount(Item.Obtainium, 100); // exactly the cost: the placer asks for more
+        world.data.inventory.setCount(Item.Obtainium, 99);
         look(3f, 0f, 4f);
         Assert.Equal("Can't afford", prompt());
         press(KeyCode.Mouse0);
@@ -302,8 +309,14 @@ public unsafe class ModeTests
         Assert.Equal(DisplayStyle.None, moveIcon.style.display.value);
         press(KeyCode.Alpha4);
         Assert.Equal("Interaction mode", modeName);
+        selector.SkipToMode(Object.FindObjectOfType<MoveObjectInteraction>()); // asked for in code, as the super tool does
+        frames(1);
+        Assert.Equal("Interaction mode", modeName);
 
         unlock();
+        var node = Object.FindObjectOfType<ResearchNodeBehaviour>();
+        node.activeIndicator = null;
+        node.resetVisualisation(false); // a node with no indicator resets too
         Assert.Equal(DisplayStyle.Flex, moveIcon.style.display.value);
         press(KeyCode.Alpha4);
         Assert.Equal("Move Machine mode", modeName);
@@ -319,6 +332,12 @@ public unsafe class ModeTests
         Assert.True((cauldron->position - new Vector3(-2f, 0f, 2f)).magnitude < 0.01f);
         var pipeEnd = Object.FindObjectOfType<PipeBody>().pipeMesh.TransformPoint(new Vector3(0f, 0f, 1f));
         Assert.True((pipeEnd - world.get(TestWorld.pointOf(world, cauldron, 0, 0))->getPosition(world)).magnitude < 0.001f); // its pipe follows
+
+        // turned where it stands, it is shown once, turned
+        SystemHolder.instance.inputActionManager.add(new MovePropData { prop = new PropNetworkIdentifier(cauldron), position = cauldron->position, eulerRotation = new Vector3(0f, 90f, 0f) });
+        frames(3);
+        var shown = Assert.Single(Object.FindObjectsOfType<PropBehaviour>(), b => b.PropPrototypeId == Id.Cauldron);
+        Assert.Equal(90f, shown.transform.eulerAngles.y, 0.01f);
 
         look(-2f, 1f, 2f);
         press(KeyCode.Mouse0);

@@ -44,7 +44,7 @@ public unsafe class NetworkTests
     }
 
     [Fact]
-    public void NewerPacketStartsOverAndStalePartIsDropped()
+    public void NewerPacketStartsOverAndStaleOrMisfitPartsAreDropped()
     {
         var buffer = new ReassemblyBuffer();
         buffer.addPart(part(1, 0, 2, 1));
@@ -55,6 +55,14 @@ public unsafe class NetworkTests
         var packet = buffer.tryPopReassembled();
         Assert.Equal(new byte[] { 7, 8 }, packet.data);
         Assert.Equal(2u, packet.packetIndex);
+
+        // a part whose index or count does not fit its packet is dropped too
+        buffer.addPart(part(3, 2, 2, 9));
+        buffer.addPart(part(3, 0, 2, 1));
+        buffer.addPart(part(3, 1, 3, 5));
+        Assert.Null(buffer.tryPopReassembled());
+        buffer.addPart(part(3, 1, 2, 2));
+        Assert.Equal(new byte[] { 1, 2 }, buffer.tryPopReassembled().data);
     }
 
     // the player as the program makes it: a GameObject with the controller and its camera
@@ -141,12 +149,20 @@ public unsafe class NetworkTests
     [Fact]
     public void ServerIgnoresADamagedPacketAndForgetsASilentClient()
     {
+        Engine.DestroyScene();
+        var world = new World();
+        SystemHolder h = holder(world);
+        (h.playerObject, h.playerId, h.liveListObject) = (player(), new NetUid(Guid.NewGuid()), new GameObject("LiveList"));
+        var syncer = new OtherPlayerSyncer(world);
+        var actions = new InputActionManager();
         waitForFreePort();
         using var server = new Server();
         using var udp = new UdpClient();
         udp.Connect("127.0.0.1", 1337);
-        var packet = new ClientToServerPacket { packetType = PacketType.ClientToServer };
-        packet.playerData.id = new NetUid(Guid.NewGuid());
+        // the client's 20th action, alone in the packet: the packets with the first 19 were lost
+        var packet = new ClientToServerPacket { packetType = PacketType.ClientToServer, actionsSentCount = 20 };
+        packet[0] = new BuyItemData { itemToBuy = InventoryItemPrototypeId.Obtainium };
+        NetUid clientId = packet.playerData.id = new NetUid(Guid.NewGuid());
         var chunk = new PacketChunk(sizeof(ClientToServerPacket));
         MemoryMarshal.Write(chunk.bytes, in packet);
         chunk.addChecksum();
@@ -158,7 +174,19 @@ public unsafe class NetworkTests
         Assert.Equal(0, receiveFor(udp, 300));
         udp.Send(good, good.Length);
         Assert.True(receiveFor(udp, 300) > 0);
+        server.update(world, actions);
+        syncer.sync();
+        Assert.Equal(1, buyActions(actions));
+        Assert.True(lists(world, clientId));
+        Assert.Equal(1, h.liveListObject.transform.childCount); // its avatar
+
         receiveFor(udp, 3500);
         Assert.Equal(0, receiveFor(udp, 300));
+        server.update(world, actions);
+        syncer.sync();
+        Engine.Frame();
+        Assert.False(lists(world, clientId));
+        Assert.True(lists(world, h.playerId));
+        Assert.Equal(0, h.liveListObject.transform.childCount);
     }
 }

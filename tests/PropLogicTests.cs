@@ -47,6 +47,17 @@ public unsafe class PropLogicTests
     }
 
     [Fact]
+    public void APlayerNearLifeSupportMarksTheVisitWithNoSubstrateMakerPlaced()
+    {
+        var world = new World();
+        addProp(world, PropPrototypeId.LifeSupport, new Vector3(3, 0, 0));
+        world.data.players.set(0, new PlayerData { id = new NetUid(System.Guid.NewGuid()) });
+        world.update();
+        Assert.True(world.data.goalData.hasBeenToLifeSupport);
+        Assert.False(world.data.goalData.hasBeenToSubstrateMaker);
+    }
+
+    [Fact]
     public void SatisfiedOverclockerFeedsTheNearestMachineMaker()
     {
         var world = new World();

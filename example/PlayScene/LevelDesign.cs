@@ -23,6 +23,7 @@ static class LevelDesign
         Make("RandomTransformSelector2", 240f, 3).AddComponent<RandomTransformSelector>().deckType = "spawn";
         var selectors = Make("RandomTransformSelectorSelector", 250f).AddComponent<RandomTransformSelectorSelector>();
         selectors.deckType = "spawn";
+        selectors.gameObject.AddComponent<ResetDecksOnStart>();
 
         Make("RandomDecoration", 260f, 3).AddComponent<RandomDecoration>();
         var mesh = Make("RandomMeshOnStart", 270f);
@@ -30,9 +31,12 @@ static class LevelDesign
         mesh.AddComponent<MeshRenderer>();
         mesh.AddComponent<RandomMeshOnStart>().meshOptions = new[] { "Crate", "Barrel", "Junk" }.Select(m => Resources.Load<Mesh>("Meshes/" + m)).ToArray();
         Make("RandomCompassRotationOnStart", 280f).AddComponent<RandomCompassRotationOnStart>();
+    }
 
-        // what the prop trigger does before anything draws from the decks (ResetDecks takes the origin deck)
-        selectors.ResetDecks(null);
+    // what the prop trigger does, once the decks are awake, before anything draws from them (ResetDecks takes the origin deck)
+    class ResetDecksOnStart : MonoBehaviour
+    {
+        void Start() => GetComponent<RandomTransformSelectorSelector>().ResetDecks(null);
     }
 
     // an object at (x, 0, -100) with numbered child points 2 apart

@@ -111,14 +111,14 @@ public class InteractionModeSelector : MonoBehaviour
 
     public void SkipToMode(int mode)
     {
-        if (currentModeIndex != -1)
-        {
-            allModes[currentModeIndex].DeactivateMode();
-        }
         var newMode = allModes[mode];
         if (currentModeIndex != -1 && !newMode.IsUnlocked())
         {
             return;
+        }
+        if (currentModeIndex != -1)
+        {
+            allModes[currentModeIndex].DeactivateMode();
         }
         newMode.ActivateMode();
 
@@ -145,6 +145,10 @@ public class InteractionModeSelector : MonoBehaviour
 
     public void ResetMode()
     {
+        if (currentModeIndex == -1)
+        {
+            return; // no mode yet: doUpdate picks the first
+        }
         var mode = allModes[currentModeIndex];
         if (currentModeIndex != -1)
         {

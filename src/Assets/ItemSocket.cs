@@ -136,7 +136,7 @@ public class ItemSocket : MachinePart, IInteractable, IGetHighlighted
 
         if (highlightGO != null)
         {
-            var inds = highlightGO.GetComponentsInChildren<BaseIndicator>();
+            var inds = highlightGO.GetComponentsInChildren<BaseIndicator>(true);
             foreach (var ind in inds)
             {
                 ind.Init(false);

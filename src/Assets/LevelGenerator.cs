@@ -33,7 +33,7 @@ public class LevelGenerator : MonoBehaviour
         {
             for (int y = 0; y < generator.width; ++y)
             {
-                var rotStep = rng.Next(0, 3);
+                var rotStep = rng.Next(0, 4);
                 var rot = Quaternion.Euler(0, rotStep * 90f, 0);
 
 

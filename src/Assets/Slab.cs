@@ -190,11 +190,11 @@ public unsafe class World
                             this.data.goalData.hasBeenToMachineMaker = true;
                         }
                     }
-                    if((player.position - lifeSupport->position).magnitude < 10.0)
+                    if(lifeSupport != null && (player.position - lifeSupport->position).magnitude < 10.0)
                     {
                         this.data.goalData.hasBeenToLifeSupport = true;
                     }
-                    if ((player.position - substrateMaker->position).magnitude < 10.0)
+                    if (substrateMaker != null && (player.position - substrateMaker->position).magnitude < 10.0)
                     {
                         this.data.goalData.hasBeenToSubstrateMaker = true;
                     }

@@ -88,7 +88,7 @@ public class StackInputSlot : MachinePart, IInteractable
         }
 
         BaseStepIndicator found = null;
-        for (int i = newMax; i > 0; --i)
+        for (int i = stackIndicators.Keys.Max(); i > 0; --i) // the smallest that holds newMax
         {
             if (stackIndicators.ContainsKey(i) && i >= newMax)
             {

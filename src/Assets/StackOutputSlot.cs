@@ -81,7 +81,7 @@ public class StackOutputSlot : MachinePart, IInteractable
         }
 
         BaseStepIndicator found = null;
-        for (int i = newMax; i > 0; --i)
+        for (int i = stackIndicators.Keys.Max(); i > 0; --i) // the smallest that holds newMax
         {
             if (stackIndicators.ContainsKey(i) && i >= newMax)
             {

@@ -11,7 +11,7 @@ public class TestHud : MonoBehaviour
         {
             Debug.Log("Tester found World");
         }
-        if(this.debugItems)
+        if(this.debugItems && SystemHolder.instance.world != null)
         {
             SystemHolder.instance.world.data.inventory.adjustCount(InventoryItemPrototypeId.Scrap, 3);
             SystemHolder.instance.world.data.inventory.adjustCount(InventoryItemPrototypeId.Obtainium, 9999);

@@ -13,8 +13,9 @@ public class LevelGeneratorSystem {
         void run(int x, int y) {
             Cell* cell = map.get(x, y);
             cell->visited = true;
-            SUtil.shuffle(directions, random);
-            foreach(Direction dir in directions) {
+            Direction[] order = (Direction[])directions.Clone();
+            SUtil.shuffle(order, random);
+            foreach(Direction dir in order) {
                 int nx = x;
                 int ny = y;
                 

@@ -63,6 +63,7 @@ public class MoveObjectInteraction : InteractionMode
         if (selectedSomething && currentlyMoving.tryGet(SystemHolder.instance.world) == null)
         {
             selectedSomething = false;
+            hologramInstance.GetComponentInChildren<HologramProp>().DestroyHologram();
             return false;
         }
         if (!selectedSomething)

@@ -65,7 +65,7 @@ public class ObjectPlacerInteraction : InteractionMode
         {
             gameHud.ChangeRightClickPrompt("Finish placing");
         }
-        bool flag = SystemHolder.instance.world.data.inventory.getCount(InventoryItemPrototypeId.Obtainium) > PropPrototypes.instance[currentlyPlacing].craftCost;
+        bool flag = SystemHolder.instance.world.data.inventory.getCount(InventoryItemPrototypeId.Obtainium) >= PropPrototypes.instance[currentlyPlacing].craftCost;
         PropBehaviour propBehaviour = Utils.CheckPropUnderCursor(maxPlacementDistance);
         if (propBehaviour != null && propBehaviour.PropPrototypeId == currentlyPlacing)
         {

@@ -90,7 +90,7 @@ public class ConsolidatorBehaviour : PropBehaviour, IAmMovable, TooltipProvider
         {
             int amountFree = prop->data.itemMaker.maxStored - prop->data.itemMaker.storedCount;
 
-            int machinesNeededToFill = Math.Max(1, amountFree / satisfiedCount);
+            int machinesNeededToFill = Math.Max(1, (amountFree + satisfiedCount - 1) / satisfiedCount);
             ulong firstInterval = 9000ul - (SystemHolder.instance.world.data.currentTick % 9000ul);
             ulong restOfIntervals = 9000ul * ((ulong)machinesNeededToFill - 1);
             ulong ticksUntilFull = firstInterval + restOfIntervals;

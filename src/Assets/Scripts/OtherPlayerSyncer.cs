@@ -67,5 +67,20 @@ public class OtherPlayerSyncer
             headTargetRotation.eulerAngles = playerData.rotation;
             behaviour.head.transform.rotation = headTargetRotation;
         }
+
+        // a player no longer listed has left: their avatar goes
+        for (int j = livePlayers.Count - 1; j >= 0; j--)
+        {
+            bool listed = false;
+            for (int i = 0; i < 32; i++)
+            {
+                listed |= world.data.players.get(i).id.Equals(livePlayers[j].playerId);
+            }
+            if (!listed)
+            {
+                MonoBehaviour.Destroy(livePlayers[j].playerGameObject.gameObject);
+                livePlayers.RemoveAt(j);
+            }
+        }
     }
 }

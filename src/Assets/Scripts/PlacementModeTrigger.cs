@@ -21,7 +21,7 @@ public class PlacementModeTrigger : MonoBehaviour, IInteractable, TooltipProvide
 
         var world = SystemHolder.instance.world;
         WorldData worldData = world.data;
-        actionEnabled = worldData.researchData.getUnlocked(enablingResearch) && worldData.inventory.getCount(InventoryItemPrototypeId.Obtainium) > PropPrototypes.instance[whatToPlace].craftCost;
+        actionEnabled = worldData.researchData.getUnlocked(enablingResearch) && worldData.inventory.getCount(InventoryItemPrototypeId.Obtainium) >= PropPrototypes.instance[whatToPlace].craftCost;
     }
 
     public void Interact(InteractionMode interactionMode)
@@ -35,7 +35,7 @@ public class PlacementModeTrigger : MonoBehaviour, IInteractable, TooltipProvide
     {
         var world = SystemHolder.instance.world;
         WorldData worldData = world.data;
-        return worldData.researchData.getUnlocked(enablingResearch) && worldData.inventory.getCount(InventoryItemPrototypeId.Obtainium) > PropPrototypes.instance[whatToPlace].craftCost;
+        return worldData.researchData.getUnlocked(enablingResearch) && worldData.inventory.getCount(InventoryItemPrototypeId.Obtainium) >= PropPrototypes.instance[whatToPlace].craftCost;
     }
 
     public GameObject GetGameObject()
@@ -47,7 +47,7 @@ public class PlacementModeTrigger : MonoBehaviour, IInteractable, TooltipProvide
     {
         World world = SystemHolder.instance.world;
         InventoryItemPrototypeId inventoryItemPrototypeId = InventoryItemPrototypeId.Obtainium;
-        int obtainiumInRecipe = InventoryItemPrototypes.instance[inventoryItemPrototypeId].recipe.cost;
+        int obtainiumInRecipe = PropPrototypes.instance[whatToPlace].craftCost;
 
 #pragma warning disable IDE0004 // Remove Unnecessary Cast
         int newState = !world.data.researchData.getUnlocked(enablingResearch)

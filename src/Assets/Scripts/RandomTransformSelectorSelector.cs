@@ -48,7 +48,7 @@ public class RandomTransformSelectorSelector : MonoBehaviour {
         decks2.Remove(origin);
         foreach (RandomTransformSelector deck in decks2) {
             if (deck.deckType == deckType) {
-                decks.Add(new DrawableSelector() { selector = deck });
+                decks.Add(new DrawableSelector() { selector = deck, empty = deck.GetUndrawn() == 0 });
             }
         }
 	}
@@ -59,6 +59,9 @@ public class RandomTransformSelectorSelector : MonoBehaviour {
     /// <returns>The transform.</returns>
     public Transform DrawRandomTransform() {
         var undrawn = decks.Where((dd) => !dd.empty).ToArray();
+        if (undrawn.Length == 0) {
+            return null;
+        }
         int r = Random.Range(0, undrawn.Count());
 
         var chosen = undrawn[r];
@@ -82,6 +85,7 @@ public class RandomTransformSelectorSelector : MonoBehaviour {
         var undrawn = decks.Where((dd) => !dd.empty && dd.drawnTimes <= maxTimes).ToArray();
         if (undrawn.Length == 0) {
             Debug.Log("No Selectors to draw from!");
+            return null;
         }
         int r = Random.Range(0, undrawn.Count());
 

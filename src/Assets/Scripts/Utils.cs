@@ -193,22 +193,22 @@ public static class Utils {
         var res = "";
 
         var secondsLeft = seconds;
-        if (secondsLeft > 31536000) {
+        if (secondsLeft >= 31536000) {
             var years = Math.Floor(secondsLeft / 31536000);
             secondsLeft -= years * 60 * 60 * 24 * 365;
             res += string.Format("{0}y ", years);
         }
-        if (secondsLeft > 86400) {
+        if (secondsLeft >= 86400) {
             var days = Math.Floor(secondsLeft / 86400);
             secondsLeft -= days * 60 * 60 * 24;
             res += string.Format("{0}d ", days);
         }
-        if (secondsLeft > 3600) {
+        if (secondsLeft >= 3600) {
             var hours = Math.Floor(secondsLeft / 3600);
             secondsLeft -= hours * 60 * 60;
             res += string.Format("{0}h ", hours);
         }
-        if (secondsLeft > 60) {
+        if (secondsLeft >= 60) {
             var minutes = Math.Floor(secondsLeft / 60);
             secondsLeft -= minutes * 60;
             res += string.Format("{0}m ", minutes);

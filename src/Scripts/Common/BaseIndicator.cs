@@ -16,6 +16,8 @@ public class ParticleColorIndicator : BaseIndicator
         base.SetStateOn(false);
         var _temp = system.main.startColor;
         _temp.color = onColor;
+        ParticleSystem.MainModule main = system.main;
+        main.startColor = _temp;
     }
 
     protected override void SetStateOff(bool skip = false)
@@ -23,5 +25,7 @@ public class ParticleColorIndicator : BaseIndicator
         base.SetStateOff(false);
         var _temp = system.main.startColor;
         _temp.color = _offColor;
+        ParticleSystem.MainModule main = system.main;
+        main.startColor = _temp;
     }
 }

@@ -11,7 +11,7 @@ public class ScaleTweenIndicator : BaseSequenceIndicator
 
     public override void Awake() {
         base.Awake();
-        _startLocalScale = transform.localScale;
+        _startLocalScale = controlledTransform.localScale;
     }
  
     private void StartScaleToTarget() {
@@ -19,7 +19,7 @@ public class ScaleTweenIndicator : BaseSequenceIndicator
             sequence.Kill();
         }
 
-        DOTween.Sequence()
+        sequence = DOTween.Sequence()
             .Append(
                 controlledTransform.DOScale(
                     _startLocalScale * onScale, scaleTime
@@ -36,7 +36,7 @@ public class ScaleTweenIndicator : BaseSequenceIndicator
             sequence.Kill();
         }
 
-        DOTween.Sequence()
+        sequence = DOTween.Sequence()
             .Append(
                 controlledTransform.DOScale(
                     _startLocalScale, scaleTime

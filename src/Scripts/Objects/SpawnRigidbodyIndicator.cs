@@ -15,7 +15,7 @@ public class SpawnRigidbodyIndicator : BaseIndicator
         base.Awake();
         var controller = transform.parent;
         // attempts to get the rigidbody of a parent of the indicator up to four levels up
-        for (int i = 0; i < 4; i++) {
+        for (int i = 0; i < 4 && controller != null; i++) {
             Rigidbody parentRigidbody = controller.GetComponent<Rigidbody>();
             if (parentRigidbody != null) {
                 this.parentRigidbody = parentRigidbody;

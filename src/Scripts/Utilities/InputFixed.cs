@@ -9,7 +9,7 @@ public static class InputFixed {
     static int maxValue;
     
     static InputFixed() {
-        maxValue = Enum.GetValues (typeof(KeyCode)).Cast<KeyCode>().Select(x => (int)x).Max();
+        maxValue = Enum.GetValues (typeof(KeyCode)).Cast<KeyCode>().Select(x => (int)x).Max() + 1;
         previous = new bool[maxValue];
         current = new bool[maxValue];
     }

@@ -36,7 +36,7 @@ public static class InspectPaddingMain {
                     var before = (int)Marshal.OffsetOf(type, fieldInfos[i - 1].Name) +
                                  sizeOf(fieldInfos[i - 1].FieldType);
                     lines[i - 1].padding = pad - before;
-                    SUtil.ReleaseAssert(line.padding >= 0);
+                    SUtil.ReleaseAssert(lines[i - 1].padding >= 0);
                 }
 
                 lines.Add(line);

@@ -66,7 +66,7 @@ public class PropPrototypes
             new Builder(PropPrototypeId.CollectableStruct).build(),
             new Builder(PropPrototypeId.CollectablePlasmaCell).build(),
             new Builder(PropPrototypeId.JunkObject).build(),
-            new Builder(PropPrototypeId.PlaceableLamp).name("Lamp").item(InventoryItemPrototypeId.Obtainium, 10).build(),
+            new Builder(PropPrototypeId.PlaceableLamp).name("Lamp").item(InventoryItemPrototypeId.LightUnit, 10).build(),
             new Builder(PropPrototypeId.SubstrateMaker).name("Substrate Maker").build(),
             new Builder(PropPrototypeId.LifeSupport).name("Life Support").build(),
             new Builder(PropPrototypeId.ResearchNode).name("Research Node").upgrade().slot(InventoryItemPrototypeId.Substrate).build().build(),

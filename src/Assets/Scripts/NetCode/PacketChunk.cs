@@ -15,7 +15,7 @@ public class PacketChunk
         }
         set
         {
-            if (_length > _bytes.Length - 4)
+            if (value > _bytes.Length - 4)
             {
                 throw new Exception();
             }

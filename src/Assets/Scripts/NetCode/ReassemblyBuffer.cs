@@ -49,16 +49,18 @@ public class ReassemblyBuffer
         return packetData;
     }
 
-    // stores a part of a chunked packet; a part of a newer packet starts that packet over, a stale part is dropped
+    // stores a part of a chunked packet; a part of a newer packet starts that packet over, a stale part, or one
+    // whose index or part count does not fit its packet, is dropped
     public void addPart(PacketChunk chunk)
     {
         PacketChunkHeader header = MemoryMarshal.Read<PacketChunkHeader>(chunk.bytes);
-        if (header.packetIndex < currentPacketIndex) return;
+        if (header.packetIndex < currentPacketIndex || header.partIndex >= header.partCount) return;
         if (parts == null || header.packetIndex > currentPacketIndex)
         {
             currentPacketIndex = header.packetIndex;
             parts = new PacketChunk[header.partCount];
         }
+        if (parts.Length != header.partCount) return;
         parts[header.partIndex] = chunk;
     }
 }

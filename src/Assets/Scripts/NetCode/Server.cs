@@ -97,12 +97,24 @@ public partial class Server : NetworkManager
 
                 int numberOfActions = myClientData.lastReceivedPacket.actionsSentCount;
                 int firstActionIndex = numberOfActions - firstEmptySpace;
+                // actions before the packet's first slot are gone: go on from there
+                myClientData.processedInputActionCount = Math.Max(myClientData.processedInputActionCount, firstActionIndex);
                 for (int i = myClientData.processedInputActionCount; i < myClientData.lastReceivedPacket.actionsSentCount; i++)
                 {
                     int index = i - firstActionIndex;
                     UnityEngine.Debug.Log("Add input action " + myClientData.lastReceivedPacket[index].type);
                     inputActionManager.inputActions.Add(myClientData.lastReceivedPacket[index]);
                     myClientData.processedInputActionCount++;
+                }
+            }
+
+            // a client that timed out has left: its player slot is freed
+            for (int i = 0; i < 32; i++)
+            {
+                NetUid id = world.data.players.get(i).id;
+                if (!id.Equals(NetUid.Empty) && !id.Equals(SystemHolder.instance.playerId) && !clients.ContainsKey(id))
+                {
+                    world.data.players.set(i, default(PlayerData));
                 }
             }
         }

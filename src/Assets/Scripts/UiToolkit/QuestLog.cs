@@ -477,6 +477,6 @@ public class QuestLogElement : VisualElement
         RemoveFromClassList("offscreen");
     }
 
-    public new class UxmlFactory : UxmlFactory<ToolbarElement>
+    public new class UxmlFactory : UxmlFactory<QuestLogElement>
     { }
 }

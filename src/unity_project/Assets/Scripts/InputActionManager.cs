@@ -79,8 +79,7 @@ public class InputActionManager
         var costItem = data.propPrototypeId == PropPrototypeId.PlaceableLamp ? InventoryItemPrototypeId.LightUnit : InventoryItemPrototypeId.Obtainium;
         var cost = data.propPrototypeId == PropPrototypeId.PlaceableLamp ? 1 : prototype.craftCost;
         int have = world.data.inventory.getCount(costItem);
-        // obtainium is enough only above the cost, as the placer's HUD and PlacementModeTrigger count it
-        if (costItem == InventoryItemPrototypeId.Obtainium ? have <= cost : have < cost)
+        if (have < cost)
         {
             return;
         }

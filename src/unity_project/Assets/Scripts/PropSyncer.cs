@@ -98,6 +98,11 @@ public class PropSyncer
         {
             return false;
         }
+        // rotated in place: its key is new, so the object under the old key goes
+        if (!liveObjects.TryGetValue(getLiveKey(prop), out PropBehaviour keyed) || keyed != liveObject)
+        {
+            return false;
+        }
         if ((prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude > 10000f)
         {
             return false;

@@ -7,8 +7,9 @@ public static class Tests
     {
         // a source feeding a consumer through a connection satisfies it
         var world = new World();
-        Prop* source = addProp(world, PropPrototypeId.SourceAether, new Vector3(0, 0, 0));
+        PropHandle sourceHandle = addProp(world, PropPrototypeId.SourceAether, new Vector3(0, 0, 0))->getHandleToSelf();
         Prop* refinery = addProp(world, PropPrototypeId.Refinery, new Vector3(4, 0, 0));
+        Prop* source = world.get(sourceHandle); // allocating the refinery may have moved the props
         NodeLogic.updateIfNeeded(world);
         SUtil.ReleaseAssert(!world.get(refinery->getNode(0))->satisfied, "refinery satisfied without input");
         NodeLogic.connect(world, world.get(source->getNode(0))->getConnectionPoint(0), world.get(refinery->getNode(0))->getConnectionPoint(0));

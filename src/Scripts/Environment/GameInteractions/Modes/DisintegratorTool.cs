@@ -10,6 +10,11 @@ public class DisintegratorTool : InteractionMode {
 
     public override string GetEnglishName() => "Disintegrator mode";
 
+    public override void DeactivateMode() {
+        base.DeactivateMode();
+        ChangeHighlight(null);
+    }
+
     protected void ChangeHighlight(GameObject newHighlight = null) {
         if (_highlighted != null) {
             _highlighted.GetComponent<IGetHighlighted>()?.HighlightOff();

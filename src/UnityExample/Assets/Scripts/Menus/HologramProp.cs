@@ -18,7 +18,7 @@ public class HologramProp : MonoBehaviour {
         holder.SetActive(false);
         var child = Instantiate(holoPropPrefab, holder.transform);
         foreach (var monoBeh in child.GetComponentsInChildren<MonoBehaviour>(true)) {
-            Destroy(monoBeh);
+            DestroyImmediate(monoBeh); // gone before the copy joins an active parent
         }
         child.transform.SetParent(transform);
         Destroy(holder);

@@ -12,6 +12,7 @@ public class BaseTweenIndicator : BaseIndicator {
     public float firstTimeDelay = 0;
 
     public override void Init(bool startingState) {
+        tween?.Kill(); // one set up before
         tween = DOTween.To(x => { progress = x; }, 0, 1, duration);
         tween.SetDelay(firstTimeDelay);
         tween.SetEase(ease);
@@ -42,11 +43,8 @@ public class BaseTweenIndicator : BaseIndicator {
         }
     }
 
+    // the tween lives on while the object is disabled, so it still plays once enabled again
     private void OnDestroy() {
-        tween.Kill();
-    }
-
-    private void OnDisable() {
-        tween.Kill();
+        tween?.Kill();
     }
 }

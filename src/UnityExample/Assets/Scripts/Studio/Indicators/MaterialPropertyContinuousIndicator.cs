@@ -15,7 +15,7 @@ public class MaterialPropertyContinuousIndicator : BaseContinuousIndicator {
         base.SetState(newState);
         if (hardRewind) {
             if (progress > newState) {
-                progress = state;
+                progress = lastProgress = state;
             }
         }
     }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MultiIndicator : BaseIndicator {
     public override void Init(bool startingState) {
-        base.Init(startingState);
+        // the children first: setting this one's state sets theirs, which needs them set up
         var children = GetComponentsInChildren<BaseIndicator>();
         foreach (BaseIndicator child in children) {
             if (child == this) {
@@ -11,6 +11,7 @@ public class MultiIndicator : BaseIndicator {
 
             child.Init(startingState);
         }
+        base.Init(startingState);
     }
 
     protected override void SetStateOn(bool skip = false) {

@@ -37,7 +37,10 @@ public class ResearchNodeBehaviour : PropBehaviour, TooltipProvider {
             var disable = cp.getConnectionPoint()->staticItemType == FluidPrototypeId.None;
             cp.transform.parent.gameObject.SetActive(!disable);
         }
-        activeIndicator.Init(false);
+        if (activeIndicator != null)
+        {
+            activeIndicator.Init(false);
+        }
     }
 
     public override void Update() {
