@@ -124,8 +124,8 @@ public static class NodeLogic {
                     if(!connection->satisfied) {
                         switch(connection->connectionType) {
                             case ConnectionPointType.Output: {
-                                bool b = PropLogic.outputPointSatisfied(world, node, connection);
-                                if(!b) break;
+                                bool outputSatisfied = PropLogic.outputPointSatisfied(world, node, connection);
+                                if(!outputSatisfied) break;
                                 
                                 connection->currentItemType = connection->staticItemType;
                                 connection->satisfied = true;
@@ -208,9 +208,9 @@ public static class NodeLogic {
                                 if(!connection->satisfied) break;
 
                                 bool hasFreeOutput = false;
-                                Node* node_ = world.tryGet(connection->owner);
-                                for(int i2 = 0; i2 < node_->connectionPointCount; i2++) {
-                                    ConnectionPointHandle otherHandle = node_->getConnectionPoint(i2);
+                                Node* owner = world.tryGet(connection->owner);
+                                for(int j = 0; j < owner->connectionPointCount; j++) {
+                                    ConnectionPointHandle otherHandle = owner->getConnectionPoint(j);
                                     ConnectionPoint* other = world.get(otherHandle);
                                     if(other->connectionType != ConnectionPointType.Output) continue;
                                     if(!other->consuming) {
@@ -229,9 +229,9 @@ public static class NodeLogic {
                                     wasDirty = true;
                                 }
                                 if(connection->consuming) break;
-                                Node* node_ = world.tryGet(connection->owner);
-                                for(int i2 = 0; i2 < node_->connectionPointCount; i2++) {
-                                    ConnectionPointHandle otherHandle = node_->getConnectionPoint(i2);
+                                Node* owner = world.tryGet(connection->owner);
+                                for(int j = 0; j < owner->connectionPointCount; j++) {
+                                    ConnectionPointHandle otherHandle = owner->getConnectionPoint(j);
                                     if(world.get(otherHandle)->consuming) {
                                         connection->consuming = true;
                                         wasDirty = true;

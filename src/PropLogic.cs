@@ -206,7 +206,7 @@ public static class PropLogic
                         {
                             var point = world.get(node->getConnectionPoint(j));
 
-                            if (point->connectionType == ConnectionPointType.Input && point->staticItemType != 0 && !point->satisfied)
+                            if (point->connectionType == ConnectionPointType.Input && point->staticItemType != FluidPrototypeId.None && !point->satisfied)
                             {
                                 unlocked = false;
                                 break;
@@ -453,11 +453,11 @@ public static class PropLogic
 
         if (upgraded && !prop->getUpgraded(index))
         {
-            if (world.data.inventory.getCount(slot.itemType) > 0 || slot.itemType == 0)
+            if (world.data.inventory.getCount(slot.itemType) > 0 || slot.itemType == InventoryItemPrototypeId.None)
             {
                 prop->setUpgraded(index, true);
 
-                if (slot.itemType != 0)
+                if (slot.itemType != InventoryItemPrototypeId.None)
                 {
                     world.data.inventory.adjustCount(slot.itemType, -1);
                 }
@@ -480,7 +480,7 @@ public static class PropLogic
         {
             prop->setUpgraded(index, false);
 
-            if (slot.itemType != 0)
+            if (slot.itemType != InventoryItemPrototypeId.None)
             {
                 world.data.inventory.adjustCount(slot.itemType, 1);
             }
@@ -673,7 +673,7 @@ public static class PropLogic
             case PropPrototypeId.JunkObject:
             case PropPrototypeId.PlaceableLamp:
                 {
-                    if (prop->data.junk.neededItem == 0)
+                    if (prop->data.junk.neededItem == InventoryItemPrototypeId.None)
                     {
                         if (prop->data.junk.givenItem > 0)
                         {
@@ -811,17 +811,17 @@ public static class PropLogic
     public static int getTotalSubstratesAtResearchLevel(long points)
     {
         var tally = 0;
-        var costTotal = 0;
+        var costIndex = 0;
 
         while (true)
         {
-            if (costTotal >= Constants.substrateCosts.Length || points < getResearchPointsRequired(costTotal))
+            if (costIndex >= Constants.substrateCosts.Length || points < getResearchPointsRequired(costIndex))
             {
                 break;
             }
 
             tally++;
-            costTotal++;
+            costIndex++;
 
             continue;
         }

@@ -39,7 +39,7 @@ public struct PropHandle : IEquatable<PropHandle>
     public unsafe Prop* p {get{ return SystemHolder.instance.world.get(this);}}
 }
 
-public unsafe class UnManagedArray<T> : UnmanagedArray2D, System.IDisposable, System.ICloneable
+public unsafe class UnManagedArray<T> : IUnmanagedArray, System.IDisposable, System.ICloneable
     where T : unmanaged
 {
     
@@ -66,7 +66,7 @@ public unsafe class UnManagedArray<T> : UnmanagedArray2D, System.IDisposable, Sy
         if (data != null)
         {
             NativeFuncs.free((System.IntPtr)data);
-            System.GC.RemoveMemoryPressure((System.Int64)(size * sizeof(T)));
+            System.GC.RemoveMemoryPressure(size * sizeof(T));
             data = null;
             size = 0;
         }
@@ -86,7 +86,7 @@ public unsafe class UnManagedArray<T> : UnmanagedArray2D, System.IDisposable, Sy
     }
     public void zeroMemory()
     {
-        NativeFuncs.memset((System.IntPtr)this.data, 0, (System.UIntPtr)(System.UInt64)(size * sizeof(T)));
+        NativeFuncs.memset((System.IntPtr)this.data, 0, (System.UIntPtr)(size * sizeof(T)));
     }
 
     public void realloc(int newSize, bool zeroNew = false)
@@ -95,8 +95,8 @@ public unsafe class UnManagedArray<T> : UnmanagedArray2D, System.IDisposable, Sy
         size = newSize;
         this.data = (T*)NativeFuncs.realloc((System.IntPtr)data, size * sizeof(T));
         SUtil.ReleaseAssert(this.data != null);
-        System.GC.RemoveMemoryPressure((System.Int64)(oldSize * sizeof(T)));
-        System.GC.AddMemoryPressure((System.Int64)(size * sizeof(T)));
+        System.GC.RemoveMemoryPressure(oldSize * sizeof(T));
+        System.GC.AddMemoryPressure(size * sizeof(T));
         if (size > oldSize)
         {
             if (zeroNew)
@@ -176,7 +176,7 @@ public unsafe class World
                     }
                 }
             }
-            for (int i=0; i<32; ++i)
+            for (int i=0; i<PlayerDataList.Count; ++i)
             {
                 PlayerData player = this.data.players.get(i);
                 if (!player.id.Equals(NetUid.Empty))
@@ -210,7 +210,7 @@ public unsafe class World
         }
     }
 
-    IEnumerable<UnmanagedArray2D> parts()
+    IEnumerable<IUnmanagedArray> parts()
     {
         yield return props.slabs;
         yield return nodes.slabs;
@@ -223,7 +223,7 @@ public unsafe class World
         var stream = new System.IO.MemoryStream();
         WorldData worldStruct = this.data;
         stream.Write(new ReadOnlySpan<byte>(&worldStruct, sizeof(WorldData)));
-        foreach (UnmanagedArray2D u in parts())
+        foreach (IUnmanagedArray u in parts())
         {
             stream.Write(BitConverter.GetBytes(u.sizeInBytes));
             stream.Write(new ReadOnlySpan<byte>(u.bytes, u.sizeInBytes));
@@ -249,7 +249,7 @@ public unsafe class World
         }
 
         // 2. copy the other data
-        foreach (UnmanagedArray2D u in parts())
+        foreach (IUnmanagedArray u in parts())
         {
             // a. first get the size of this part
             SUtil.ReleaseAssert(bytes.Length - offset >= 4);

@@ -27,6 +27,6 @@ public unsafe class UnManagedArray2D<T> where T : unmanaged
 
     public void zeroMemory()
     {
-        NativeFuncs.memset((System.IntPtr)data, 0, (System.UIntPtr)(ulong)(width * height * sizeof(T)));
+        NativeFuncs.memset((System.IntPtr)data, 0, (System.UIntPtr)(width * height * sizeof(T)));
     }
 }

@@ -18,8 +18,7 @@ public static class Bit
     public static bool get(int bits, int i)
     {
         SUtil.DebugAssert(i < 32);
-        bool old = (bits & (1 << i)) != 0;
-        return old;
+        return (bits & (1 << i)) != 0;
     }
 
     public static void set(ref byte bits, int i, bool value)
@@ -38,7 +37,6 @@ public static class Bit
     public static bool get(byte bits, int i)
     {
         SUtil.DebugAssert(i < 8);
-        bool old = (bits & (1 << i)) != 0;
-        return old;
+        return (bits & (1 << i)) != 0;
     }
 }

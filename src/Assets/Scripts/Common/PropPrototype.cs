@@ -73,7 +73,7 @@ public class PropPrototypes
             new Builder(PropPrototypeId.Consolidator).name("Consolidator").description("Turns FixFoam into Scrap.").item(InventoryItemPrototypeId.Consolidator, 100).upgrade().slot(InventoryItemPrototypeId.PowerCell).build().build(),
         };
 
-        int max = Enum.GetValues(typeof(PropPrototypeId)).Cast<PropPrototypeId>().Select(x => (int)(byte)x).Max();
+        int max = Enum.GetValues(typeof(PropPrototypeId)).Cast<PropPrototypeId>().Select(x => (int)x).Max();
         this.prototypes = new PropPrototype[max + 1];
         foreach (var prototype in all)
         {
@@ -133,7 +133,7 @@ public class PropPrototypes
             this.prototype.prefab = prefab.GetComponent<PropBehaviour>();
             SUtil.ReleaseAssert((bool)this.prototype.prefab, $"PropPrefabs/{this.prototype.id.ToString()} is missing PropBehaviour");
             SUtil.ReleaseAssert(this.prototype.prefab.PropPrototypeId == this.prototype.id, $"PropPrefabs/{this.prototype.id.ToString()} has incorrect PropPrototypeId");
-            SUtil.ReleaseAssert(this.prototype.prefab.myNodeBodies.Count <= 6, $"{this.prototype.id.ToString()} has too many nodes!");
+            SUtil.ReleaseAssert(this.prototype.prefab.myNodeBodies.Count <= Prop.MAX_NODE_COUNT, $"{this.prototype.id.ToString()} has too many nodes!");
             foreach (var nodeBody in this.prototype.prefab.myNodeBodies)
             {
                 NodePrototype nodePrototype = new NodePrototype();
@@ -200,9 +200,9 @@ public class PropPrototypes
         if (!SystemHolder.instance.world.data.researchData.getUnlocked(researchId))
             tech.AddToClassList("incorrect");
         tooltip.Add(tech);
-        var cast = new UnityEngine.UIElements.Label { name = "description", text = $"Costs {cost} Obtainium" };
-        cast.AddToClassList("hudtext");
-        tooltip.Add(cast);
+        var price = new UnityEngine.UIElements.Label { name = "description", text = $"Costs {cost} Obtainium" };
+        price.AddToClassList("hudtext");
+        tooltip.Add(price);
         if (proto.description != null)
         {
             var desc = new UnityEngine.UIElements.Label { name = "description", text = proto.description };

@@ -116,11 +116,10 @@ public abstract class SlabAllocator<T> where T : unmanaged
 
     protected unsafe void free(SlabHandle handle)
     {
-        var handlerVal = get(handle);
-        SlabHeader* state = (SlabHeader*)handlerVal;
+        SlabHeader* state = (SlabHeader*)get(handle);
         SUtil.ReleaseAssert(state->allocated);
         uint generation = state->generation;
-        NativeFuncs.memset(*(IntPtr*)&state, 0, (UIntPtr)(ulong)sizeof(T));
+        NativeFuncs.memset((IntPtr)state, 0, (UIntPtr)sizeof(T));
         state->generation = generation;
     }
 }

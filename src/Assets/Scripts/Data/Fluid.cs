@@ -27,7 +27,7 @@ public class FluidPrototypes
 
     public FluidPrototype this[FluidPrototypeId id]
     {
-        get { return this.fluidPrototypes[(int)(byte)id]; }
+        get { return this.fluidPrototypes[(int)id]; }
     }
 
     public FluidPrototypes()
@@ -58,14 +58,14 @@ public class FluidPrototypes
             new FluidPrototype(FluidPrototypeId.FixFoam, new Vec3f(1f, 1f, 1f))
         };
 
-        int maxId = ((IEnumerable<FluidPrototypeId>)Enum.GetValues(typeof(FluidPrototypeId))).Cast<FluidPrototypeId>().Select(x => (int)(byte)x).Max();
+        int maxId = Enum.GetValues(typeof(FluidPrototypeId)).Cast<FluidPrototypeId>().Select(x => (int)x).Max();
 
         this.fluidPrototypes = new FluidPrototype[maxId + 1];
 
         foreach (var item in arr)
         {
-            SUtil.ReleaseAssert(this.fluidPrototypes[(int)(byte)item.id] == null, "");
-            this.fluidPrototypes[(int)(byte)item.id] = item;
+            SUtil.ReleaseAssert(this.fluidPrototypes[(int)item.id] == null, "");
+            this.fluidPrototypes[(int)item.id] = item;
         }
 
         for (byte i = 0; i <= maxId; i++)

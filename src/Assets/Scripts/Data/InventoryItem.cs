@@ -30,7 +30,7 @@ public class InventoryItemPrototypes
     {
         get
         {
-            return this.itemPrototypes[(int)(byte)id];
+            return this.itemPrototypes[(int)id];
         }
     }
 
@@ -146,13 +146,13 @@ public class InventoryItemPrototypes
                 .build(),
         };
 
-        int maxId = 24;
+        int maxId = (int)InventoryItemPrototypeId.MAX_VALUE;
         this.itemPrototypes = new InventoryItemPrototype[maxId];
 
         foreach (var item in arr)
         {
-            SUtil.ReleaseAssert(this.itemPrototypes[(int)(byte)item.id] == null, "");
-            this.itemPrototypes[(int)(byte)item.id] = item;
+            SUtil.ReleaseAssert(this.itemPrototypes[(int)item.id] == null, "");
+            this.itemPrototypes[(int)item.id] = item;
         }
 
         for (byte i = 0; i < maxId; i++)

@@ -2,14 +2,14 @@ public unsafe partial struct Inventory
 {
     public int getCount(InventoryItemPrototypeId id)
     {
-        SUtil.ReleaseAssert((int)id < 24);
+        SUtil.ReleaseAssert((int)id < (int)InventoryItemPrototypeId.MAX_VALUE);
         return _count[(int)id];
     }
 
     // setting a count marks the item as seen (None never is)
     public void setCount(InventoryItemPrototypeId id, int value)
     {
-        SUtil.ReleaseAssert((int)id < 24);
+        SUtil.ReleaseAssert((int)id < (int)InventoryItemPrototypeId.MAX_VALUE);
         _count[(int)id] = value;
         if (id != InventoryItemPrototypeId.None)
         {
@@ -19,6 +19,6 @@ public unsafe partial struct Inventory
 
     public bool getSeen(InventoryItemPrototypeId id)
     {
-        return id != InventoryItemPrototypeId.None && (int)id < 24 && (_seen[(int)id / 8] & (1 << ((int)id % 8))) != 0;
+        return id != InventoryItemPrototypeId.None && (int)id < (int)InventoryItemPrototypeId.MAX_VALUE && (_seen[(int)id / 8] & (1 << ((int)id % 8))) != 0;
     }
 }

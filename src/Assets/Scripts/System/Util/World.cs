@@ -208,7 +208,7 @@ public unsafe partial struct NetUid : IEquatable<NetUid>
 
 public unsafe partial struct Inventory
 {
-    fixed int _count[24];
+    fixed int _count[(int)InventoryItemPrototypeId.MAX_VALUE];
     fixed byte _seen[4];
 
     public void adjustCount(InventoryItemPrototypeId id, int value) => setCount(id, getCount(id) + value);

@@ -1,5 +1,5 @@
 // a block of native memory that World.save/load copy as raw bytes
-public unsafe interface UnmanagedArray2D
+public unsafe interface IUnmanagedArray
 {
     void reallocInBytes(int newByteSize, bool zeroNew = false);
     void* bytes { get; }
