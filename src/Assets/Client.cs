@@ -22,7 +22,7 @@ public class Client : NetworkManager
     private ReassemblyBuffer.ReassembledPacketData lastWorldPacket = null;
     private UInt32 lastWorldPacketLoaded = UInt32.MaxValue;
 
-    private ulong lastPlayerToServerPacketIndex = 0;
+    private ulong lastServerToClientPacketIndex = 0;
 
     private PlayerDataList lastPlayerDataList;
 
@@ -31,7 +31,7 @@ public class Client : NetworkManager
         Debug.Log("Connecting to " + host);
         setupSendPacket();
         var serverIP = Dns.GetHostAddresses(host).First(x => x.AddressFamily == AddressFamily.InterNetwork);
-        var serverEndPoint = new IPEndPoint(serverIP, 1337);
+        var serverEndPoint = new IPEndPoint(serverIP, Server.port);
         udp = new UdpClient();
         udp.Connect(serverEndPoint);
         playerIndex = 1;
@@ -88,7 +88,7 @@ public class Client : NetworkManager
             currentActions.RemoveAt(0);
             actionsPassedCount++;
         }
-        while (currentActions.Count < 15 && inputActionManager.myInputActions.Count > 0)
+        while (currentActions.Count < ClientToServerPacket.ActionCount && inputActionManager.myInputActions.Count > 0)
         {
             currentActions.Add(inputActionManager.myInputActions[0]);
             inputActionManager.myInputActions.RemoveAt(0);
@@ -179,9 +179,9 @@ public class Client : NetworkManager
                                 ServerToClientPacket* received = (ServerToClientPacket*)x;
                                 lock (mutex)
                                 {
-                                    if (lastPlayerToServerPacketIndex < received->packetIndex)
+                                    if (lastServerToClientPacketIndex < received->packetIndex)
                                     {
-                                        lastPlayerToServerPacketIndex = received->packetIndex;
+                                        lastServerToClientPacketIndex = received->packetIndex;
                                         actionsConfirmedCount = received->actionsReceivedCount;
                                         lastPlayerDataList = received->playerDataList;
                                     }

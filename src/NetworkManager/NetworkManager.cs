@@ -22,7 +22,7 @@ public abstract class NetworkManager : IDisposable
     public static void updatePlayerData(World world, PlayerData playerData)
     {
         int freeSlot = -1;
-        for (int i = 0; i < 32; ++i)
+        for (int i = 0; i < PlayerDataList.Count; ++i)
         {
             NetUid id = world.data.players.get(i).id;
             if (id.Equals(playerData.id))

@@ -27,7 +27,7 @@ public class OtherPlayerSyncer
 
     public void sync()
     {
-        for (int i = 0; i < 32; i++)
+        for (int i = 0; i < PlayerDataList.Count; i++)
         {
             PlayerData playerData = world.data.players.get(i);
             if (playerData.id.Equals(NetUid.Empty))
@@ -72,7 +72,7 @@ public class OtherPlayerSyncer
         for (int j = livePlayers.Count - 1; j >= 0; j--)
         {
             bool listed = false;
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < PlayerDataList.Count; i++)
             {
                 listed |= world.data.players.get(i).id.Equals(livePlayers[j].playerId);
             }

@@ -59,7 +59,7 @@ public class PipeSyncer
 
         var pointASqrMag = (pointA->getPosition(world) - SystemHolder.instance.playerObject.transform.position).sqrMagnitude;
         var pointBSqrMag = (pointB->getPosition(world) - SystemHolder.instance.playerObject.transform.position).sqrMagnitude;
-        if (Math.Min(pointASqrMag, pointBSqrMag) > 100 * 100)
+        if (Math.Min(pointASqrMag, pointBSqrMag) > SystemSync.FADEOUT_DISTANCE * SystemSync.FADEOUT_DISTANCE)
         {
             return false;
         }
@@ -86,9 +86,9 @@ public class PipeSyncer
 
         if (keysToRemove != null)
         {
-            foreach (var kvp in keysToRemove)
+            foreach (var key in keysToRemove)
             {
-                liveObjects.Remove(kvp);
+                liveObjects.Remove(key);
             }
         }
 
@@ -100,7 +100,7 @@ public class PipeSyncer
             float sqrDistB = (pointB->getPosition(world) - SystemHolder.instance.playerObject.transform.position).sqrMagnitude;
             float closerSqrDist = MathF.Min(sqrDistA, sqrDistB);
 
-            if (closerSqrDist > 90*90)
+            if (closerSqrDist > SystemSync.FADEIN_DISTANCE * SystemSync.FADEIN_DISTANCE)
             {
                 continue;
             }
@@ -120,7 +120,7 @@ public class PipeSyncer
             liveObject = objectPools[key.pipeType].instantiate(pipePrefabs[key.pipeType]);
             liveObjects[key] = liveObject;
             liveObject.transform.SetParent(SystemHolder.instance.liveListObject.transform);
-            bool isNewPlacement = !isInitialSync && closerSqrDist < 50 * 50;
+            bool isNewPlacement = !isInitialSync && closerSqrDist < SystemSync.COUNT_AS_NEW_PLACEMENT_DISTANCE * SystemSync.COUNT_AS_NEW_PLACEMENT_DISTANCE;
 			liveObject.setup(connection, isNewPlacement);
         }
     }

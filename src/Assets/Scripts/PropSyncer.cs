@@ -48,17 +48,17 @@ public class PropSyncer
 
     public unsafe ConnectionPointBody tryGet(ConnectionPointHandle connectionPointHandle)
     {
-        var conpot = world.tryGet(connectionPointHandle);
-        if (conpot == null)
+        var point = world.tryGet(connectionPointHandle);
+        if (point == null)
         {
             return null;
         }
-        var node = tryGet(conpot->owner);
+        var node = tryGet(point->owner);
         if (node == null)
         {
             return null;
         }
-        return node.myConnectionPointBodies[conpot->indexInOwner];
+        return node.myConnectionPointBodies[point->indexInOwner];
     }
 
     public struct LiveKey : IEquatable<LiveKey>
@@ -103,7 +103,7 @@ public class PropSyncer
         {
             return false;
         }
-        if ((prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude > 10000f)
+        if ((prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude > SystemSync.FADEOUT_DISTANCE * SystemSync.FADEOUT_DISTANCE)
         {
             return false;
         }
@@ -136,8 +136,8 @@ public class PropSyncer
             var prop = world.props.slabs.get(i);
             if (prop->slabHeader.allocated)
             {
-                var dist = (prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude;
-                if (dist <= 8100f)
+                var sqrDist = (prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude;
+                if (sqrDist <= SystemSync.FADEIN_DISTANCE * SystemSync.FADEIN_DISTANCE)
                 {
                     var liveKey = getLiveKey(prop);
                     PropBehaviour liveObject = null;
@@ -153,7 +153,7 @@ public class PropSyncer
                         liveObject = objectPool.instantiate(prefab);
                         liveObjects[liveKey] = liveObject;
                         liveObject.transform.SetParent(SystemHolder.instance.liveListObject.transform);
-                        bool isNewlyPlaced = !isInitialSync && dist < 2500f;
+                        bool isNewlyPlaced = !isInitialSync && sqrDist < SystemSync.COUNT_AS_NEW_PLACEMENT_DISTANCE * SystemSync.COUNT_AS_NEW_PLACEMENT_DISTANCE;
                         liveObject.transform.position = prop->position;
                         liveObject.transform.eulerAngles = prop->eulerRotation;
                         liveObject.propHandle = prop->getHandleToSelf();

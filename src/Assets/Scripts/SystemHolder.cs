@@ -97,28 +97,28 @@ public class SystemHolder
         doAsserts();
 
         SystemInit.init();
-        var args = "run_game";
+        var mode = "run_game";
         string[] others = new string[] { };
         var commandlineArgs = System.Environment.GetCommandLineArgs();
         for (int i = 0; i < commandlineArgs.Length; ++i)
         {
             if (commandlineArgs[i] == "--")
             {
-                args = commandlineArgs[i + 1];
+                mode = commandlineArgs[i + 1];
                 others = commandlineArgs.TakeLast(commandlineArgs.Length - i - 2).ToArray();
                 break;
             }
         }
-        if (args == "run_game")
+        if (mode == "run_game")
         {
             initGame();
             return;
         }
-        else if (args == "run_tests")
+        else if (mode == "run_tests")
         {
             Tests.testsMain(others);
         }
-        else if (args == "inspect_padding")
+        else if (mode == "inspect_padding")
         {
             InspectPaddingMain.inspectPaddingMain(others);
         }
@@ -251,7 +251,7 @@ public class SystemHolder
             byte[] save = File.ReadAllBytes(saveFileName);
             world.resetSyncerOnNextLoad = true;
             world.load(save);
-            for (int i = 0; i < 32; ++i)
+            for (int i = 0; i < PlayerDataList.Count; ++i)
             {
                 var data = world.data.players.get(i);
                 if (data.id == playerId)

@@ -129,11 +129,11 @@ public class SystemSync
                 case PropPrototypeId.LootablePanel:
                 case PropPrototypeId.CanisterRack:
                     {
-                        var pipeRack = behaviour.GetComponent<RefreshableLootBehavior>();
-                        prop->data.refreshable.maxAmount = pipeRack.editorOnly_maxAmount;
-                        prop->data.refreshable.givenItem = pipeRack.editorOnly_itemGiven;
-                        prop->data.refreshable.amountPerPull = pipeRack.editorOnly_amountPerPull;
-                        prop->data.refreshable.storedAmount = pipeRack.editorOnly_maxAmount;
+                        var loot = behaviour.GetComponent<RefreshableLootBehavior>();
+                        prop->data.refreshable.maxAmount = loot.editorOnly_maxAmount;
+                        prop->data.refreshable.givenItem = loot.editorOnly_itemGiven;
+                        prop->data.refreshable.amountPerPull = loot.editorOnly_amountPerPull;
+                        prop->data.refreshable.storedAmount = loot.editorOnly_maxAmount;
                         break;
                     }
 
@@ -146,17 +146,17 @@ public class SystemSync
                 case PropPrototypeId.CollectableComponent:
                 case PropPrototypeId.CollectableGeneric:
                     {
-                        var inputs = behaviour.GetComponent<CollectableItemBehavior>();
-                        prop->data.collectable.givenItem = inputs.editorOnly_givenItem;
-                        prop->data.collectable.amount = inputs.editorOnly_amount;
+                        var collectable = behaviour.GetComponent<CollectableItemBehavior>();
+                        prop->data.collectable.givenItem = collectable.editorOnly_givenItem;
+                        prop->data.collectable.amount = collectable.editorOnly_amount;
                         break;
                     }
                 case PropPrototypeId.JunkObject:
                     {
-                        var inputs = behaviour.GetComponent<JunkObjectBehavior>();
-                        prop->data.junk.givenItem = inputs.editorOnly_givenItem;
-                        prop->data.junk.neededItem = inputs.editorOnly_neededItem;
-                        prop->data.junk.meshIndex = inputs.editorOnly_meshIndex;
+                        var junk = behaviour.GetComponent<JunkObjectBehavior>();
+                        prop->data.junk.givenItem = junk.editorOnly_givenItem;
+                        prop->data.junk.neededItem = junk.editorOnly_neededItem;
+                        prop->data.junk.meshIndex = junk.editorOnly_meshIndex;
                         break;
                     }
 
@@ -169,16 +169,16 @@ public class SystemSync
                     }
                 case PropPrototypeId.ResearchNode:
                     {
-                        var val = behaviour.GetComponent<ResearchNodeBehaviour>();
-                        prop->data.researchNode.researchId = val.editorOnly_startingResearchId;
+                        var researchNode = behaviour.GetComponent<ResearchNodeBehaviour>();
+                        prop->data.researchNode.researchId = researchNode.editorOnly_startingResearchId;
                         var body = behaviour.GetComponent<NodeBody>();
                         var node = world.get(prop->getNode(0));
                         for (int i = 0; i < node->connectionPointCount; ++i)
                         {
                             var cp = world.get(node->getConnectionPoint(i));
-                            var bod = body.myConnectionPointBodies[i];
-                            cp->setStaticItemType(world, bod.editorOnly_fluidType);
-                            cp->connectionType = bod.editorOnly_connectionPointType;
+                            var pointBody = body.myConnectionPointBodies[i];
+                            cp->setStaticItemType(world, pointBody.editorOnly_fluidType);
+                            cp->connectionType = pointBody.editorOnly_connectionPointType;
                         }
                         break;
                     }

@@ -32,10 +32,10 @@ public static class InspectPaddingMain {
                 var line = new Line { text = ss, field = fieldInfo };
                 if (i != 0) {
                     // field - (field before + size of field before) = padding before field
-                    var pad = (int)Marshal.OffsetOf(type, fieldInfos[i].Name);
+                    var offset = (int)Marshal.OffsetOf(type, fieldInfos[i].Name);
                     var before = (int)Marshal.OffsetOf(type, fieldInfos[i - 1].Name) +
                                  sizeOf(fieldInfos[i - 1].FieldType);
-                    lines[i - 1].padding = pad - before;
+                    lines[i - 1].padding = offset - before;
                     SUtil.ReleaseAssert(lines[i - 1].padding >= 0);
                 }
 
@@ -52,17 +52,17 @@ public static class InspectPaddingMain {
             for (int i = 0; i < lines.Count; i++) {
                 var offset = (int)Marshal.OffsetOf(type, lines[i].field.Name);
                 var size = sizeOf(lines[i].field.FieldType);
-                var bitOffSet = offset + size;
-                sb.AppendLine(lines[i].text + $"// {offset,3} + {size,3} = {bitOffSet,3}"); 
+                var end = offset + size;
+                sb.AppendLine(lines[i].text + $"// {offset,3} + {size,3} = {end,3}"); 
                 if (lines[i].padding > 0) {
                     sb.AppendLine("  byte pad[" + lines[i].padding + "];");
                 }
             }
 
             // get padding after last field.
-            var sizeOffset = (int)Marshal.OffsetOf(type, fieldInfos[fieldInfos.Length-1].Name);
-            var sizeSize = sizeOf(fieldInfos[fieldInfos.Length-1].FieldType);
-            var sizePadding = sizeOf(type) - (sizeOffset + sizeSize);
+            var lastOffset = (int)Marshal.OffsetOf(type, fieldInfos[fieldInfos.Length-1].Name);
+            var lastSize = sizeOf(fieldInfos[fieldInfos.Length-1].FieldType);
+            var sizePadding = sizeOf(type) - (lastOffset + lastSize);
             if (sizePadding > 0 ) {
                 sb.AppendLine("  byte pad[" + sizePadding + "];");
             }

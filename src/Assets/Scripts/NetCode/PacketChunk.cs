@@ -55,7 +55,7 @@ public class PacketChunk
         }
         else
         {
-            _bytes = new byte[1454];
+            _bytes = new byte[maxPacketSize + 4];
         }
     }
 

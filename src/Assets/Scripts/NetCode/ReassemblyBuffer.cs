@@ -23,7 +23,7 @@ public class ReassemblyBuffer
             totalSize += v.length - Marshal.SizeOf<PacketChunkHeader>();
         }
 
-        byte[] arr = new byte[totalSize];
+        byte[] packetBytes = new byte[totalSize];
 
         int currIdx = 0;
         
@@ -31,18 +31,18 @@ public class ReassemblyBuffer
         foreach (var r in parts)
         {
             // copy the chunk into our buffer
-            Span<byte> allBytes = r.bytes.Slice(Marshal.SizeOf<PacketChunkHeader>());
-            Span<byte> targetBuffer = new Span<byte>(arr, currIdx, allBytes.Length);
-            allBytes.CopyTo(targetBuffer);
+            Span<byte> payload = r.bytes.Slice(Marshal.SizeOf<PacketChunkHeader>());
+            Span<byte> targetBuffer = new Span<byte>(packetBytes, currIdx, payload.Length);
+            payload.CopyTo(targetBuffer);
 
-            currIdx += allBytes.Length;
+            currIdx += payload.Length;
         }
 
         // reset
         parts = null;
 
         ReassembledPacketData packetData = new ReassembledPacketData {
-            data = arr,
+            data = packetBytes,
             packetIndex = currentPacketIndex
         };
 

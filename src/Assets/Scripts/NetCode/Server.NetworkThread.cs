@@ -8,7 +8,7 @@ using UnityEngine;
 
 public partial class Server
 {
-    const int port = 1337;
+    public const int port = 1337;
     const long sendIntervalMs = 33;
     const long clientTimeoutMs = 3000;
 

@@ -82,34 +82,34 @@ public partial class Server : NetworkManager
         {
             foreach (var kvp in clients)
             {
-                ClientData myClientData = kvp.Value;
+                ClientData clientData = kvp.Value;
 
-                NetworkManager.updatePlayerData(world, myClientData.lastReceivedPacket.playerData);
+                NetworkManager.updatePlayerData(world, clientData.lastReceivedPacket.playerData);
 
                 int firstEmptySpace = 0;
-                for (; firstEmptySpace < 15; firstEmptySpace++)
+                for (; firstEmptySpace < ClientToServerPacket.ActionCount; firstEmptySpace++)
                 {
-                    if ((InputActionType)myClientData.lastReceivedPacket[firstEmptySpace].type == 0)
+                    if (clientData.lastReceivedPacket[firstEmptySpace].type == InputActionType.None)
                     {
                         break;
                     }
                 }
 
-                int numberOfActions = myClientData.lastReceivedPacket.actionsSentCount;
+                int numberOfActions = clientData.lastReceivedPacket.actionsSentCount;
                 int firstActionIndex = numberOfActions - firstEmptySpace;
                 // actions before the packet's first slot are gone: go on from there
-                myClientData.processedInputActionCount = Math.Max(myClientData.processedInputActionCount, firstActionIndex);
-                for (int i = myClientData.processedInputActionCount; i < myClientData.lastReceivedPacket.actionsSentCount; i++)
+                clientData.processedInputActionCount = Math.Max(clientData.processedInputActionCount, firstActionIndex);
+                for (int i = clientData.processedInputActionCount; i < clientData.lastReceivedPacket.actionsSentCount; i++)
                 {
                     int index = i - firstActionIndex;
-                    UnityEngine.Debug.Log("Add input action " + myClientData.lastReceivedPacket[index].type);
-                    inputActionManager.inputActions.Add(myClientData.lastReceivedPacket[index]);
-                    myClientData.processedInputActionCount++;
+                    UnityEngine.Debug.Log("Add input action " + clientData.lastReceivedPacket[index].type);
+                    inputActionManager.inputActions.Add(clientData.lastReceivedPacket[index]);
+                    clientData.processedInputActionCount++;
                 }
             }
 
             // a client that timed out has left: its player slot is freed
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < PlayerDataList.Count; i++)
             {
                 NetUid id = world.data.players.get(i).id;
                 if (!id.Equals(NetUid.Empty) && !id.Equals(SystemHolder.instance.playerId) && !clients.ContainsKey(id))
