@@ -109,9 +109,9 @@ public class InteractionModeSelector : MonoBehaviour
 
     }
 
-    public void SkipToMode(int mode)
+    public void SkipToMode(int index)
     {
-        var newMode = allModes[mode];
+        var newMode = allModes[index];
         if (currentModeIndex != -1 && !newMode.IsUnlocked())
         {
             return;
@@ -124,10 +124,10 @@ public class InteractionModeSelector : MonoBehaviour
 
         if (newMode.visibleOnToolbar)
         {
-            toolbar.SelectByIndex(mode);
+            toolbar.SelectByIndex(index);
         }
 
-        currentModeIndex = mode % allModes.Count;
+        currentModeIndex = index % allModes.Count;
     }
 
 

@@ -33,7 +33,7 @@ public class MoveObjectInteraction : InteractionMode
         ChangeHighlight(null);
     }
 
-    private IAmMovable CheckMovableEndUnderCursor()
+    private IAmMovable CheckMovableUnderCursor()
     {
         FirstPersonController playerObject = SystemHolder.instance.playerObject;
         if (playerObject.raycastHitsCount == 0)
@@ -72,11 +72,11 @@ public class MoveObjectInteraction : InteractionMode
             {
                 Object.FindObjectOfType<InteractionModeSelector>().SkipToMode(0);
             }
-            IAmMovable aMCheckHit = CheckMovableEndUnderCursor();
-            if (aMCheckHit != null)
+            IAmMovable movable = CheckMovableUnderCursor();
+            if (movable != null)
             {
                 World world = SystemHolder.instance.world;
-                PropHandle handle = aMCheckHit.GetHandle();
+                PropHandle handle = movable.GetHandle();
                 PropPrototypeId prototypeId = world.get(handle)->prototypeId;
                 gameHud.ChangeLeftClickPrompt($"Move ({prototypeId})");
                 if (InputFixed.GetMouseButtonDown(0))
@@ -86,7 +86,7 @@ public class MoveObjectInteraction : InteractionMode
                     return true;
                 }
             }
-            ChangeHighlight((aMCheckHit != null) ? aMCheckHit.GetGameObject() : null);
+            ChangeHighlight((movable != null) ? movable.GetGameObject() : null);
             return false;
         }
         if (selectedSomething)
@@ -105,7 +105,7 @@ public class MoveObjectInteraction : InteractionMode
                 gameHud.ChangeLeftClickPrompt("Can't place here", enabled: false);
                 return false;
             }
-            rotationAmount += UnityEngine.Input.mouseScrollDelta.y * 6f;
+            rotationAmount += UnityEngine.Input.mouseScrollDelta.y * rotateSpeed;
             hologramInstance.transform.position = attachSurfaceAtCursor.position + attachSurfaceAtCursor.normal * 0.01f;
             hologramInstance.transform.LookAt(attachSurfaceAtCursor.position + attachSurfaceAtCursor.normal);
             hologramInstance.transform.Rotate(new Vector3(90f, 0f, 0f));

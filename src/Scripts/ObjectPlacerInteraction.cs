@@ -65,7 +65,7 @@ public class ObjectPlacerInteraction : InteractionMode
         {
             gameHud.ChangeRightClickPrompt("Finish placing");
         }
-        bool flag = SystemHolder.instance.world.data.inventory.getCount(InventoryItemPrototypeId.Obtainium) >= PropPrototypes.instance[currentlyPlacing].craftCost;
+        bool canAfford = SystemHolder.instance.world.data.inventory.getCount(InventoryItemPrototypeId.Obtainium) >= PropPrototypes.instance[currentlyPlacing].craftCost;
         PropBehaviour propBehaviour = Utils.CheckPropUnderCursor(maxPlacementDistance);
         if (propBehaviour != null && propBehaviour.PropPrototypeId == currentlyPlacing)
         {
@@ -87,15 +87,15 @@ public class ObjectPlacerInteraction : InteractionMode
             return false;
         }
         Utils.PlacementInfo attachSurfaceAtCursor = Utils.GetAttachSurfaceAtCursor(maxPlacementDistance);
-        gameHud.ChangeLeftClickPrompt(flag ? "Place" : "Can't afford", attachSurfaceAtCursor.valid && flag);
-        hologramInstance.GetComponentInChildren<HologramProp>().SetState(flag);
+        gameHud.ChangeLeftClickPrompt(canAfford ? "Place" : "Can't afford", attachSurfaceAtCursor.valid && canAfford);
+        hologramInstance.GetComponentInChildren<HologramProp>().SetState(canAfford);
         if (!attachSurfaceAtCursor.valid)
         {
             gameHud.ChangeLeftClickPrompt("Can't place here", enabled: false);
             hologramInstance.SetActive(value: false);
             return false;
         }
-        rotationAmount += UnityEngine.Input.mouseScrollDelta.y * 6f;
+        rotationAmount += UnityEngine.Input.mouseScrollDelta.y * rotateSpeed;
         hologramInstance.SetActive(value: true);
         hologramInstance.transform.position = attachSurfaceAtCursor.position + attachSurfaceAtCursor.normal * 0.01f;
         hologramInstance.transform.LookAt(attachSurfaceAtCursor.position + attachSurfaceAtCursor.normal);
@@ -109,13 +109,13 @@ public class ObjectPlacerInteraction : InteractionMode
         }
         if (InputFixed.GetMouseButtonDown(0))
         {
-            InputAction action2 = new PlacePropWithCostData
+            InputAction action = new PlacePropWithCostData
             {
                 propPrototypeId = currentlyPlacing,
                 position = attachSurfaceAtCursor.position,
                 eulerRotation = hologramInstance.transform.eulerAngles
             };
-            SystemHolder.instance.inputActionManager.add(action2);
+            SystemHolder.instance.inputActionManager.add(action);
             return true;
         }
         return false;

@@ -108,15 +108,15 @@ public partial class PipeInteraction : InteractionMode
         {
             return null;
         }
-        ConnectionInteractionCollider component = playerObject.raycastHits[0].collider.GetComponent<ConnectionInteractionCollider>();
-        if (component != null)
+        ConnectionInteractionCollider connectionCollider = playerObject.raycastHits[0].collider.GetComponent<ConnectionInteractionCollider>();
+        if (connectionCollider != null)
         {
-            return component.GetConnectionPoint();
+            return connectionCollider.GetConnectionPoint();
         }
-        IntermediatePipeSphereBehaviour componentInParent = playerObject.raycastHits[0].collider.GetComponentInParent<IntermediatePipeSphereBehaviour>();
-        if (componentInParent != null)
+        IntermediatePipeSphereBehaviour sphere = playerObject.raycastHits[0].collider.GetComponentInParent<IntermediatePipeSphereBehaviour>();
+        if (sphere != null)
         {
-            Prop* prop = componentInParent.propHandle.p;
+            Prop* prop = sphere.propHandle.p;
             Node* node = SystemHolder.instance.world.get(prop->getNode(0));
             ConnectionPoint* firstPoint = SystemHolder.instance.world.get(node->getConnectionPoint(0));
             ConnectionPoint* secondPoint = SystemHolder.instance.world.get(node->getConnectionPoint(1));
@@ -138,10 +138,10 @@ public partial class PipeInteraction : InteractionMode
         PipeHit pipeHit = new PipeHit();
         if (playerObject.raycastHitsCount > 0 && playerObject.raycastHits[0].distance < interactionRange)
         {
-            PipeBodySelectionRedirect component = playerObject.raycastHits[0].collider.GetComponent<PipeBodySelectionRedirect>();
-            if (component != null)
+            PipeBodySelectionRedirect redirect = playerObject.raycastHits[0].collider.GetComponent<PipeBodySelectionRedirect>();
+            if (redirect != null)
             {
-                PipeBody redirectTo = component.redirectTo;
+                PipeBody redirectTo = redirect.redirectTo;
                 if (redirectTo != null)
                 {
                     pipeHit.pipe = redirectTo;
@@ -160,9 +160,8 @@ public partial class PipeInteraction : InteractionMode
     private bool PipePathIsClear(Transform[] froms, Vector3 startIn, Vector3 end, float pipeRadius)
     {
         float maxDistance = (startIn - end).magnitude - 0.51f;
-        Vector3 normalized = (end - startIn).normalized;
-        RaycastHit[] array = Physics.SphereCastAll(startIn + normalized * 0.51f, pipeRadius * 0.75f, normalized, maxDistance, -2049);
-        foreach (RaycastHit raycastHit in array)
+        Vector3 direction = (end - startIn).normalized;
+        foreach (RaycastHit raycastHit in Physics.SphereCastAll(startIn + direction * 0.51f, pipeRadius * 0.75f, direction, maxDistance, -2049))
         {
             if (!(raycastHit.transform.parent == temporaryPipeBody.transform) && !froms.ToList().Contains(raycastHit.transform) && !froms.ToList().Contains(raycastHit.transform.parent))
             {
@@ -178,7 +177,7 @@ public partial class PipeInteraction : InteractionMode
 
     private void UpdatePipeMeshMaterial(bool good)
     {
-        ((Component)temporaryPipeBody.pipeMesh).GetComponent<MeshRenderer>().material = (good ? goodPlacement : badPlacement);
+        temporaryPipeBody.pipeMesh.GetComponent<MeshRenderer>().material = (good ? goodPlacement : badPlacement);
     }
 
     private void StartHighlightingPipeEnd(ConnectionPointBody end)

@@ -260,10 +260,8 @@ public class PlatformInteraction : InteractionMode
 
     private static Vector3 calculateOffsetPosition(Utils.PlacementInfo attachSurface)
     {
-        float num = 0f;
         float t = Mathf.Abs(attachSurface.normal.y);
-        num = Mathf.Lerp(1f, 0.1f, t);
-        return attachSurface.position + attachSurface.normal * num;
+        return attachSurface.position + attachSurface.normal * Mathf.Lerp(1f, 0.1f, t);
     }
 
     private PlatformBehaviour getPlatformUnderCursor()

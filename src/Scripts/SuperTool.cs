@@ -21,13 +21,12 @@ public class SuperTool : InteractionMode
 
     public override bool ModeUpdate()
     {
-        bool flag = false;
-        InteractionMode[] array = controlledModes;
-        foreach (InteractionMode interactionMode in array)
+        bool anyModeInterested = false;
+        foreach (InteractionMode interactionMode in controlledModes)
         {
             if (SystemHolder.instance.world.data.researchData.getUnlocked(interactionMode.requiredResearch) && interactionMode.ObjectOfInterestUnderCursor())
             {
-                flag = true;
+                anyModeInterested = true;
                 if (lastHighlightMode != null && lastHighlightMode != interactionMode)
                 {
                     lastHighlightMode.ModeUpdate();
@@ -41,7 +40,7 @@ public class SuperTool : InteractionMode
                 }
             }
         }
-        if (!flag)
+        if (!anyModeInterested)
         {
             if (lastHighlightMode != null)
             {

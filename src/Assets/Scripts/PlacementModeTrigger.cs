@@ -46,13 +46,12 @@ public class PlacementModeTrigger : MonoBehaviour, IInteractable, TooltipProvide
     void Update()
     {
         World world = SystemHolder.instance.world;
-        InventoryItemPrototypeId inventoryItemPrototypeId = InventoryItemPrototypeId.Obtainium;
         int obtainiumInRecipe = PropPrototypes.instance[whatToPlace].craftCost;
 
 #pragma warning disable IDE0004 // Remove Unnecessary Cast
         int newState = !world.data.researchData.getUnlocked(enablingResearch)
             ? (int)CostIndicatorState.Locked
-            : world.data.inventory.getCount(inventoryItemPrototypeId) >= obtainiumInRecipe
+            : world.data.inventory.getCount(InventoryItemPrototypeId.Obtainium) >= obtainiumInRecipe
                 ? (int)CostIndicatorState.HasEnough
                 : (int)CostIndicatorState.HasNotEnough;
 #pragma warning restore IDE0004 // Remove Unnecessary Cast

@@ -72,7 +72,7 @@ public class PipeBody : PipeBase
         var from = SystemHolder.instance.world.get(connection.a);
         float speed = from->consuming ? -.2f : 0;
         FluidPrototypeId type = from->currentItemType;
-        Vector3 color = (Vector3)FluidPrototypes.instance[type].color;
+        Vector3 color = FluidPrototypes.instance[type].color;
         Vector4 emissionColor = color;
         emissionColor.x *= 2f;
         emissionColor.y *= 2f;
