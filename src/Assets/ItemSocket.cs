@@ -23,7 +23,7 @@ public class ItemSocket : MachinePart, IInteractable, IGetHighlighted
         }
         var ownerProp = SystemHolder.instance.world.get(owner.GetComponent<PropBehaviour>().propHandle);
         var itemType = PropPrototypes.instance[ownerProp->prototypeId].upgradeSlots[upgradeIndex].itemType;
-        if ((byte)itemType == 0 /* can be anything */)
+        if (itemType == InventoryItemPrototypeId.None /* can be anything */)
         {
             text = customInsertText;
             actionEnabled = true;
@@ -82,13 +82,13 @@ public class ItemSocket : MachinePart, IInteractable, IGetHighlighted
             if (ownerProp == null)
                 return;
 
-            bool could = SystemHolder.instance.world.data.inventory
+            bool couldPut = SystemHolder.instance.world.data.inventory
                 .getCount(PropPrototypes.instance[ownerProp->prototypeId].upgradeSlots[upgradeIndex].itemType) > 0;
 
             var inds = highlightGO.GetComponentsInChildren<BaseIndicator>(true);
             foreach (var ind in inds)
             {
-                ind.SetState(could);
+                ind.SetState(couldPut);
             }
         }
     }
@@ -114,7 +114,7 @@ public class ItemSocket : MachinePart, IInteractable, IGetHighlighted
         hasItem = ownerProp->getUpgraded(upgradeIndex);
         filledIndicator.SetState(hasItem);
 
-        if (couldPutIndicator != null  && (byte)itemType != 0)
+        if (couldPutIndicator != null  && itemType != InventoryItemPrototypeId.None)
         {
             couldPutIndicator.SetState(hasItem || SystemHolder.instance.world.data.inventory.getCount(itemType) > 0);
         }

@@ -97,7 +97,7 @@ public class RecipeSelector : MachinePart, IInteractable, TooltipProvider
     {
         // Reduce visual update rate cuz its hella slow
         ulong rate = 6;
-        if ((ulong)(long)gameObject.GetInstanceID() % rate != SystemHolder.instance.world.data.currentTick % rate)
+        if ((ulong)gameObject.GetInstanceID() % rate != SystemHolder.instance.world.data.currentTick % rate)
         {
             return;
         }

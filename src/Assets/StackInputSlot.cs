@@ -57,16 +57,16 @@ public class StackInputSlot : MachinePart, IInteractable
         int available = SystemHolder.instance.world.data.inventory.getCount(InventoryItemPrototypeId.Scrap);
         int request = Math.Min(max - cur, available);
 
-        string nm = InventoryItemPrototypes.instance[InventoryItemPrototypeId.Scrap].name;
+        string itemName = InventoryItemPrototypes.instance[InventoryItemPrototypeId.Scrap].name;
 
         if (request == 0)
         {
-            text = "Insert " + nm;
+            text = "Insert " + itemName;
             actionEnabled = false;
         }
         else
         {
-            text = $"Insert {nm} x{request}";
+            text = $"Insert {itemName} x{request}";
             actionEnabled = true;
         }
     }

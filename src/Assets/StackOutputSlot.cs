@@ -50,15 +50,15 @@ public class StackOutputSlot : MachinePart, IInteractable
     public unsafe void GetPrimaryVerb(out string text, out bool actionEnabled)
     {
         var prop = owner.GetComponent<PropBehaviour>().propHandle.p;
-        var nm = InventoryItemPrototypes.instance[prop->data.refreshable.givenItem].name;
+        var itemName = InventoryItemPrototypes.instance[prop->data.refreshable.givenItem].name;
         if (prop->data.refreshable.storedAmount > 0)
         {
-            text = $"Take {nm} x{prop->data.refreshable.amountPerPull}";
+            text = $"Take {itemName} x{prop->data.refreshable.amountPerPull}";
             actionEnabled = true;
         }
         else
         {
-            text = "Take " + nm + " x0";
+            text = "Take " + itemName + " x0";
             actionEnabled = false;
         }
     }

@@ -20,8 +20,8 @@ public class ConsolidatorBehaviour : PropBehaviour, IAmMovable, TooltipProvider
     {
         base.Update();
 
-        ulong tickThing = 12;
-        if ((ulong)((long)gameObject.GetInstanceID()) % tickThing != SystemHolder.instance.world.data.currentTick % tickThing)
+        ulong tickrate = 12;
+        if ((ulong)gameObject.GetInstanceID() % tickrate != SystemHolder.instance.world.data.currentTick % tickrate)
         {
             return;
         }
@@ -90,9 +90,9 @@ public class ConsolidatorBehaviour : PropBehaviour, IAmMovable, TooltipProvider
         {
             int amountFree = prop->data.itemMaker.maxStored - prop->data.itemMaker.storedCount;
 
-            int machinesNeededToFill = Math.Max(1, (amountFree + satisfiedCount - 1) / satisfiedCount);
+            int intervalsNeededToFill = Math.Max(1, (amountFree + satisfiedCount - 1) / satisfiedCount);
             ulong firstInterval = 9000ul - (SystemHolder.instance.world.data.currentTick % 9000ul);
-            ulong restOfIntervals = 9000ul * ((ulong)machinesNeededToFill - 1);
+            ulong restOfIntervals = 9000ul * ((ulong)intervalsNeededToFill - 1);
             ulong ticksUntilFull = firstInterval + restOfIntervals;
 
             fullTimeText = prop->data.itemMaker.storedCount == prop->data.itemMaker.maxStored ? "Output Full" : "Time until full: " + Utils.formatSecondsAsTime(ticksUntilFull / 60);

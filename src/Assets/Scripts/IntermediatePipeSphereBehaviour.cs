@@ -11,8 +11,8 @@ public class IntermediatePipeSphereBehaviour : PropBehaviour
 
     public override unsafe void Update()
     {
-        ulong tickThing = 6;
-        if ((ulong)((long)gameObject.GetInstanceID()) % tickThing != SystemHolder.instance.world.data.currentTick % tickThing)
+        ulong tickrate = 6;
+        if ((ulong)gameObject.GetInstanceID() % tickrate != SystemHolder.instance.world.data.currentTick % tickrate)
         {
             return;
         }

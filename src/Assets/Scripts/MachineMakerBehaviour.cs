@@ -12,8 +12,8 @@ public class MachineMakerBehaviour : PropBehaviour, TooltipProvider
 
     public override unsafe void Update()
     {
-        ulong tickThing = 12;
-        if ((ulong)((long)gameObject.GetInstanceID()) % tickThing != SystemHolder.instance.world.data.currentTick % tickThing)
+        ulong tickrate = 12;
+        if ((ulong)gameObject.GetInstanceID() % tickrate != SystemHolder.instance.world.data.currentTick % tickrate)
         {
             return;
         }

@@ -31,16 +31,16 @@ public class PlatformBehaviour : PropBehaviour
         updateVisuals();
 
         Prop* prop = tryGetPlatform(propHandle);
-        PlatformBehaviour beh1 = SystemHolder.instance.syncer.propSyncer.tryGet(prop->data.platform.next) as PlatformBehaviour;
-        PlatformBehaviour beh0 = SystemHolder.instance.syncer.propSyncer.tryGet(prop->data.platform.previous) as PlatformBehaviour;
+        PlatformBehaviour nextBehaviour = SystemHolder.instance.syncer.propSyncer.tryGet(prop->data.platform.next) as PlatformBehaviour;
+        PlatformBehaviour previousBehaviour = SystemHolder.instance.syncer.propSyncer.tryGet(prop->data.platform.previous) as PlatformBehaviour;
 
         // update other renderers
-        if (beh1 != null) {
-            beh1.updateVisuals();
+        if (nextBehaviour != null) {
+            nextBehaviour.updateVisuals();
         }
 
-        if (beh0 != null) {
-            beh0.updateVisuals();
+        if (previousBehaviour != null) {
+            previousBehaviour.updateVisuals();
         }
     }
 
@@ -86,14 +86,14 @@ public class PlatformBehaviour : PropBehaviour
         if (next != null) {
             Prop* lowerOfCurrentAndAfterNext = getLowerPlatform(current, afterNext);
 
-            Vector3 pos0 = (Vector3)next->position;
-            Vector3 pos1 = (Vector3)current->position;
+            Vector3 pos0 = next->position;
+            Vector3 pos1 = current->position;
             float pos0Dist = 0.5f;
             float pos1Dist = 0.5f;
-            Vector3 posDiff0 = (Vector3)(current->position - pos0);
+            Vector3 posDiff0 = current->position - pos0;
             posDiff0.y = 0;
             posDiff0.Normalize();
-            Vector3 posDiff1 = (Vector3)(pos0 - current->position);
+            Vector3 posDiff1 = pos0 - current->position;
             posDiff1.y = 0;
             posDiff1.Normalize();
 
@@ -114,7 +114,7 @@ public class PlatformBehaviour : PropBehaviour
             strip.transform.localScale = new Vector3(1f, 1f, Vector3.Distance(pos1, pos0));
         }
 
-        Quaternion quaternion = Quaternion.LookRotation((Vector3)(lowerPlatform->position - current->position));
+        Quaternion quaternion = Quaternion.LookRotation(lowerPlatform->position - current->position);
         Vector3 euler = landing.transform.eulerAngles;
         euler.y = quaternion.eulerAngles.y;
         landing.transform.eulerAngles = euler;

@@ -119,8 +119,8 @@ public class RefreshableLootBehavior : PropBehaviour, TooltipProvider, IDisinteg
     public bool CanBeDisintegrated(InteractionMode interactionMode)
     {
         var world = SystemHolder.instance.world;
-        var connectedItem = world.data.inventory.getCount(InventoryItemPrototypeId.DisintegratorCharge);
-        return connectedItem > 0;
+        var chargeCount = world.data.inventory.getCount(InventoryItemPrototypeId.DisintegratorCharge);
+        return chargeCount > 0;
     }
 
     public InventoryItemPrototypeId GetCost(InteractionMode interactionMode)

@@ -22,15 +22,15 @@ public class TeleportPadBehavior : PropBehaviour, IInteractable {
 
     public unsafe void Interact(InteractionMode interactionMode)
     {
-        var p1 = propHandle.p;
-        if (!p1->getNode(0).p->satisfied) {
+        var thisPad = propHandle.p;
+        if (!thisPad->getNode(0).p->satisfied) {
             return;
         }
 
         var world = SystemHolder.instance.world;
         for (int i = 0; i < world.props.slabs.size; ++i) {
             var p = world.props.slabs.get(i);
-            if (p->slabHeader.allocated && p->prototypeId == PropPrototypeId.TeleportPad && p->data.telepad.group == p1->data.telepad.group && p != p1) {
+            if (p->slabHeader.allocated && p->prototypeId == PropPrototypeId.TeleportPad && p->data.telepad.group == thisPad->data.telepad.group && p != thisPad) {
                 SystemHolder.instance.playerObject.teleport(p->position, Vector3.zero);
 
                 return;

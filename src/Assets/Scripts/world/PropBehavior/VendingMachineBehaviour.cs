@@ -18,8 +18,7 @@ public class VendingMachineBehaviour : PropBehaviour, IAmMovable, TooltipProvide
         }
 
         var world = SystemHolder.instance.world;
-        var vendingPropHandle = propHandle;
-        var prop = world.tryGet(vendingPropHandle, PropPrototypeId.VendingMachine);
+        var prop = world.tryGet(propHandle, PropPrototypeId.VendingMachine);
         if (prop == null) {
             return;
         }
