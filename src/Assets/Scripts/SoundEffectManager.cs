@@ -10,13 +10,13 @@ public class SoundEffectManager
 
     public SoundEffectManager()
     {
-        ed("Back", -20);
-        ed("Delete", -15);
-        ed("Ping", -18);
-        ed("PlacePipe", 0);
+        loadEffect("Back", -20);
+        loadEffect("Delete", -15);
+        loadEffect("Ping", -18);
+        loadEffect("PlacePipe", 0);
         for (int i = 0; i < 10; i++)
         {
-            ed("footstep0" + i, -25);
+            loadEffect("footstep0" + i, -25);
         }
     }
 
@@ -70,7 +70,7 @@ public class SoundEffectManager
         }
     }
 
-    private void ed(string name, float volumeAdjustDb)
+    private void loadEffect(string name, float volumeAdjustDb)
     {
         soundEffects[name] = SoundEffect.load(name, volumeAdjustDb);
     }

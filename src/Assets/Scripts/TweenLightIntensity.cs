@@ -20,7 +20,7 @@ public class TweenLightIntensity : MonoBehaviour {
 
     private Light flasher; //The managed flashing light.
     private Tween tween; //The tween representing the light.
-    private float progress = 1; //The progress of the tween.
+    private float intensity = 1; //The intensity the tween has reached.
     private float startingIntensity; //The intensity of the Light this script originally pointed at. Saved because we are going to set the intensity to 0.
 
     private List<int> triggers; //The light triggers.
@@ -31,7 +31,7 @@ public class TweenLightIntensity : MonoBehaviour {
         startingIntensity = flasher.intensity;
         flasher.intensity = 0;
 
-        tween = DOTween.To((x) => { progress = x; }, startingIntensity, 0, falloffTime).SetEase(ease).SetAutoKill(false);
+        tween = DOTween.To((x) => { intensity = x; }, startingIntensity, 0, falloffTime).SetEase(ease).SetAutoKill(false);
         tween.Play();
     }
 
@@ -54,6 +54,6 @@ public class TweenLightIntensity : MonoBehaviour {
     }
 
     void Update() {
-        flasher.intensity = progress;
+        flasher.intensity = intensity;
     }
 }

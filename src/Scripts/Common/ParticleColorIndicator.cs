@@ -14,18 +14,18 @@ public class ParticleColorIndicator : BaseIndicator
     protected override void SetStateOn(bool skip = false)
     {
         base.SetStateOn(false);
-        var _temp = system.main.startColor;
-        _temp.color = onColor;
+        var startColor = system.main.startColor;
+        startColor.color = onColor;
         ParticleSystem.MainModule main = system.main;
-        main.startColor = _temp;
+        main.startColor = startColor;
     }
 
     protected override void SetStateOff(bool skip = false)
     {
         base.SetStateOff(false);
-        var _temp = system.main.startColor;
-        _temp.color = _offColor;
+        var startColor = system.main.startColor;
+        startColor.color = _offColor;
         ParticleSystem.MainModule main = system.main;
-        main.startColor = _temp;
+        main.startColor = startColor;
     }
 }

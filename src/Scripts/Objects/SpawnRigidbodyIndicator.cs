@@ -13,15 +13,15 @@ public class SpawnRigidbodyIndicator : BaseIndicator
 
     public override void Awake() {
         base.Awake();
-        var controller = transform.parent;
+        var ancestor = transform.parent;
         // attempts to get the rigidbody of a parent of the indicator up to four levels up
-        for (int i = 0; i < 4 && controller != null; i++) {
-            Rigidbody parentRigidbody = controller.GetComponent<Rigidbody>();
+        for (int i = 0; i < 4 && ancestor != null; i++) {
+            Rigidbody parentRigidbody = ancestor.GetComponent<Rigidbody>();
             if (parentRigidbody != null) {
                 this.parentRigidbody = parentRigidbody;
                 return;
             }
-            controller = controller.parent;
+            ancestor = ancestor.parent;
         }
     }
 

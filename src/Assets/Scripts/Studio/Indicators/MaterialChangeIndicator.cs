@@ -19,10 +19,10 @@ public class MaterialChangeIndicator : BaseIndicator {
         if (materialIndex == -1) {
             _stateRenderer.material = onMaterial;
         } else {
-            var list = new List<Material>();
-            _stateRenderer.GetMaterials(list);
-            list[materialIndex] = onMaterial;
-            _stateRenderer.SetMaterials(list);
+            var materials = new List<Material>();
+            _stateRenderer.GetMaterials(materials);
+            materials[materialIndex] = onMaterial;
+            _stateRenderer.SetMaterials(materials);
         }
     }
 
@@ -32,10 +32,10 @@ public class MaterialChangeIndicator : BaseIndicator {
         if (materialIndex == -1) {
             _stateRenderer.material = offMaterial;
         } else {
-            var list = new List<Material>();
-            _stateRenderer.GetMaterials(list);
-            list[materialIndex] = offMaterial;
-            _stateRenderer.SetMaterials(list);
+            var materials = new List<Material>();
+            _stateRenderer.GetMaterials(materials);
+            materials[materialIndex] = offMaterial;
+            _stateRenderer.SetMaterials(materials);
         }
     }
 }
