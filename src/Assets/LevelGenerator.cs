@@ -37,36 +37,36 @@ public class LevelGenerator : MonoBehaviour
                 var rot = Quaternion.Euler(0, rotStep * 90f, 0);
 
 
-                var obj = Instantiate(
+                var chunk = Instantiate(
                     chunkPrefabs[rng.Next(chunkPrefabs.Count)],
                     new Vector3(x, 0, y) * chunkSize,
                     rot,
                     transform);
-                obj.gameObject.name = "chunk_" + y + "_" + x;
+                chunk.gameObject.name = "chunk_" + y + "_" + x;
 
-                var sectorStruct = new Sector();
+                var sector = new Sector();
 
-                sectorStruct.sector = obj;
-                var machineLocations = obj.transform.Find("MachineLocations");
+                sector.sector = chunk;
+                var machineLocations = chunk.transform.Find("MachineLocations");
                 for (int t = 0; t < machineLocations.childCount; ++t)
                 {
-                    sectorStruct.machineSpawnPoints.Add(new PositionAndRotation()
+                    sector.machineSpawnPoints.Add(new PositionAndRotation()
                     {
-                        position = (Vec3f)machineLocations.GetChild(t).position,
-                        eulerRotation = (Vec3f)machineLocations.GetChild(t).eulerAngles,
+                        position = machineLocations.GetChild(t).position,
+                        eulerRotation = machineLocations.GetChild(t).eulerAngles,
                     });
                 }
 
-                sectorGrid.set(y, x, sectorStruct);
+                sectorGrid.set(y, x, sector);
 
                 var realSideN = (Direction)((0 + rotStep) % 4);
                 var realSideS = (Direction)((2 + rotStep) % 4);
                 var realSideE = (Direction)((1 + rotStep) % 4);
                 var realSideW = (Direction)((3 + rotStep) % 4);
-                setDoorOpen(obj, "North", generator.getOpen(y, x, realSideN), realSideN);
-                setDoorOpen(obj, "South", generator.getOpen(y, x, realSideS), realSideS);
-                setDoorOpen(obj, "East", generator.getOpen(y, x, realSideE), realSideE);
-                setDoorOpen(obj, "West", generator.getOpen(y, x, realSideW), realSideW);
+                setDoorOpen(chunk, "North", generator.getOpen(y, x, realSideN), realSideN);
+                setDoorOpen(chunk, "South", generator.getOpen(y, x, realSideS), realSideS);
+                setDoorOpen(chunk, "East", generator.getOpen(y, x, realSideE), realSideE);
+                setDoorOpen(chunk, "West", generator.getOpen(y, x, realSideW), realSideW);
             }
         }
 
@@ -78,10 +78,10 @@ public class LevelGenerator : MonoBehaviour
         }
 
         var world = SystemHolder.instance.world;
-        var sourceFlux = world.@get(world.props.allocate());
+        var sourceFlux = world.get(world.props.allocate());
         sourceFlux->prototypeId = PropPrototypeId.SourceFlux;
         sourceFlux->position = new Vec3f(160.11237f, 0.079995155f, 154.47733f);
-        sourceFlux->eulerRotation = (Vec3f)Quaternion.identity.eulerAngles;
+        sourceFlux->eulerRotation = Quaternion.identity.eulerAngles;
         PropLogic.setupProp(world, sourceFlux);
 
         var partialMachineLocations = new List<PositionAndRotation>();

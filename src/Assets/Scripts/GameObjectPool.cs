@@ -24,25 +24,25 @@ public class GameObjectPool<T> where T : Component
                 prefabOf.Remove(pooled);
             }
         }
-        T obj = Object.Instantiate(prefab);
-        prefabOf[obj] = prefab;
-        return obj;
+        T instance = Object.Instantiate(prefab);
+        prefabOf[instance] = prefab;
+        return instance;
     }
 
-    public void destroy(T obj)
+    public void destroy(T instance)
     {
-        if (!prefabOf.TryGetValue(obj, out T prefab))
+        if (!prefabOf.TryGetValue(instance, out T prefab))
         {
-            Object.Destroy(obj.gameObject);
+            Object.Destroy(instance.gameObject);
             return;
         }
-        obj.gameObject.SetActive(false);
-        obj.transform.SetParent(SystemHolder.instance.freeListObject.transform);
+        instance.gameObject.SetActive(false);
+        instance.transform.SetParent(SystemHolder.instance.freeListObject.transform);
         if (!freeByPrefab.TryGetValue(prefab, out List<T> free))
         {
             free = new List<T>();
             freeByPrefab[prefab] = free;
         }
-        free.Add(obj);
+        free.Add(instance);
     }
 }

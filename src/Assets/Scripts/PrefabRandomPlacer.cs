@@ -49,13 +49,13 @@ public class PrefabRandomPlacer : MonoBehaviour {
 
                 break;
             case PlaceMode.OneRandomChoice:
-                var obj = objectsToPlace[UnityEngine.Random.Range(0, objectsToPlace.Length)];
+                var prefab = objectsToPlace[UnityEngine.Random.Range(0, objectsToPlace.Length)];
 
                 tf = positionDeck.DrawRandomTransform();
 
-                var instance2 = Instantiate(obj);
-                instance2.transform.position = tf.position;
-                instance2.transform.rotation = tf.rotation;
+                var chosenInstance = Instantiate(prefab);
+                chosenInstance.transform.position = tf.position;
+                chosenInstance.transform.rotation = tf.rotation;
 
                 break;
         }

@@ -44,9 +44,9 @@ public class RandomTransformSelectorSelector : MonoBehaviour {
     /// <param name="origin">The origin deck. This one is removed from the decks range.</param>
 	public void ResetDecks(RandomTransformSelector origin) {
         decks = new List<DrawableSelector>();
-        var decks2 = FindObjectsOfType<RandomTransformSelector>().ToList();
-        decks2.Remove(origin);
-        foreach (RandomTransformSelector deck in decks2) {
+        var otherDecks = FindObjectsOfType<RandomTransformSelector>().ToList();
+        otherDecks.Remove(origin);
+        foreach (RandomTransformSelector deck in otherDecks) {
             if (deck.deckType == deckType) {
                 decks.Add(new DrawableSelector() { selector = deck, empty = deck.GetUndrawn() == 0 });
             }
@@ -66,14 +66,14 @@ public class RandomTransformSelectorSelector : MonoBehaviour {
 
         var chosen = undrawn[r];
         RandomTransformSelector rts = chosen.selector;
-        var wheel = rts.DrawRandomTransform();
+        var drawn = rts.DrawRandomTransform();
 
         chosen.drawnTimes += 1;
         if (rts.GetUndrawn() == 0) {
             chosen.empty = true;
         }
 
-        return wheel;
+        return drawn;
     }
 
     /// <summary>
@@ -91,13 +91,13 @@ public class RandomTransformSelectorSelector : MonoBehaviour {
 
         var chosen = undrawn[r];
         RandomTransformSelector rts = chosen.selector;
-        var wheel = rts.DrawRandomTransform();
+        var drawn = rts.DrawRandomTransform();
 
         chosen.drawnTimes += 1;
         if (rts.GetUndrawn() == 0) {
             chosen.empty = true;
         }
 
-        return wheel;
+        return drawn;
     }
 }

@@ -79,11 +79,10 @@ public class GameHud : MonoBehaviour {
     }
 
     public unsafe void doUpdate() {
-        var root = SystemHolder.instance.world;
+        var world = SystemHolder.instance.world;
         var inventoryListElement = topLeft.Q<InventoryListElement>();
-        var values = Enum.GetValues(typeof(InventoryItemPrototypeId));
-        foreach (InventoryItemPrototypeId item in values) {
-            if (item == InventoryItemPrototypeId.MAX_VALUE || !root.data.inventory.getSeen(item)) {
+        foreach (InventoryItemPrototypeId item in Enum.GetValues(typeof(InventoryItemPrototypeId))) {
+            if (item == InventoryItemPrototypeId.MAX_VALUE || !world.data.inventory.getSeen(item)) {
                 var unseen = inventoryListElement.Q<InventoryItemElement>($"{item}-item");
                 if (unseen != null) inventoryListElement.Remove(unseen); // a loaded save may not have seen it
                 continue;
@@ -95,7 +94,7 @@ public class GameHud : MonoBehaviour {
                 inventoryListElement.Add(element);
             }
             element.title = InventoryItemPrototypes.instance[item].name;
-            var count = root.data.inventory.getCount(item);
+            var count = world.data.inventory.getCount(item);
             element.quantity = count;
         }
         inventoryListElement.UpdateElement();
@@ -107,11 +106,11 @@ public class GameHud : MonoBehaviour {
 
         if (questLog.shouldShowSubstrateProgress) {
             var labelText = "";
-            if (PropLogic.getAvailableSubstrates(root) > 0) {
+            if (PropLogic.getAvailableSubstrates(world) > 0) {
                 labelText = "Substrate available";
             } else {
                 labelText = "Next Substrate ready in "
-                                + Utils.formatSecondsAsTime(PropLogic.GetSecondsUntilNextSubstrate(root));
+                                + Utils.formatSecondsAsTime(PropLogic.GetSecondsUntilNextSubstrate(world));
             }
             substrateProgressLabel.text = labelText;
             substrateProgressLabel.style.display = DisplayStyle.Flex;
@@ -121,7 +120,7 @@ public class GameHud : MonoBehaviour {
 
         if (questLog.shouldShowMachineMakerProgress) {
             var labelText = "";
-            var props = root.props;
+            var props = world.props;
             for (var i = 0; i < props.slabs.size; i++) {
                 var prop = props.slabs.get(i);
                 if (!prop->slabHeader.allocated || prop->prototypeId != PropPrototypeId.MachineMaker) {
@@ -132,7 +131,7 @@ public class GameHud : MonoBehaviour {
                     labelText = "Machine available";
                 } else {
                     labelText = "Machine maker ready in " + Utils.formatSecondsAsTime(
-                        PropLogic.getSecondsUntilNextMachine(root, prop));
+                        PropLogic.getSecondsUntilNextMachine(world, prop));
                 }
             }
 
@@ -144,7 +143,7 @@ public class GameHud : MonoBehaviour {
         
         if (questLog.shouldShowLifeSupportProgress) {
             lifeSupportLabel.text = "Life support fails in "
-                                    + Utils.formatSecondsAsTime(PropLogic.calculateLifeSupportSecondsRemaining(root)); 
+                                    + Utils.formatSecondsAsTime(PropLogic.calculateLifeSupportSecondsRemaining(world)); 
             lifeSupportLabel.style.display = DisplayStyle.Flex;
         } else {
             lifeSupportLabel.style.display = DisplayStyle.None;

@@ -11,13 +11,13 @@ public class TooltipManagerElement : VisualElement
     {
         var tooltipProvider = getTooltipProviderUnderCrosshair();
 
-        if (this.currentTooltip != null && (object)tooltipProvider != (object)previousTooltipProvider)
+        if (this.currentTooltip != null && tooltipProvider != previousTooltipProvider)
         {
             this.currentTooltip = null;
             this.Clear();
         }
 
-        if (tooltipProvider != null && (object)tooltipProvider != (object)this.previousTooltipProvider)
+        if (tooltipProvider != null && tooltipProvider != this.previousTooltipProvider)
         {
             currentTooltip = tooltipProvider.createTooltip();
             this.Add(currentTooltip);
@@ -40,10 +40,10 @@ public class TooltipManagerElement : VisualElement
             return null;
         }
 
-        var tooltip = fpc.raycastHits[0].collider.GetComponent<TooltipProvider>();
-        if (tooltip != null)
+        var provider = fpc.raycastHits[0].collider.GetComponent<TooltipProvider>();
+        if (provider != null)
         {
-            return tooltip;
+            return provider;
         }
 
         return null;
