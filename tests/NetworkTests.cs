@@ -87,7 +87,7 @@ public unsafe class NetworkTests
         }
     }
 
-    static bool lists(World world, NetUid id) => Enumerable.Range(0, 32).Any(i => world.data.players.get(i).id == id);
+    static bool lists(World world, NetUid id) => Enumerable.Range(0, PlayerDataList.Count).Any(i => world.data.players.get(i).id == id);
 
     static int buyActions(InputActionManager actions) => actions.inputActions.Count(a => a.type == InputActionType.BuyItem);
 

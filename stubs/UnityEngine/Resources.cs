@@ -163,7 +163,7 @@ namespace UnityEngine
                 var go = s == "." ? root : root.transform.Find(s.StartsWith("./") ? s.Substring(2) : s)?.gameObject;
                 if (go == null) throw new InvalidDataException("no object at path " + s);
                 if (t.IsAssignableFrom(typeof(GameObject))) return go;
-                return (object)go.GetComponent(t) ?? throw new InvalidDataException($"{s} has no {t.Name}");
+                return go.GetComponent(t) ?? throw new InvalidDataException($"{s} has no {t.Name}");
             }
             throw new NotSupportedException("cannot read a " + t.Name);
         }
