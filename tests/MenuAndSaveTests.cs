@@ -255,7 +255,7 @@ public unsafe class MenuAndSaveTests : IDisposable
         var clock = System.Diagnostics.Stopwatch.StartNew(); // hosting takes UDP port 1337: wait for another test's server to end
         while (true)
         {
-            try { new System.Net.Sockets.UdpClient(1337).Dispose(); break; }
+            try { new System.Net.Sockets.UdpClient(Server.port).Dispose(); break; }
             catch (System.Net.Sockets.SocketException) when (clock.ElapsedMilliseconds < 5000) { Thread.Sleep(50); }
         }
         var (exitCode, output) = StartTests.runGame(

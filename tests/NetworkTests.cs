@@ -82,7 +82,7 @@ public unsafe class NetworkTests
         var clock = Stopwatch.StartNew();
         while (true)
         {
-            try { new UdpClient(1337).Dispose(); return; }
+            try { new UdpClient(Server.port).Dispose(); return; }
             catch (SocketException) when (clock.ElapsedMilliseconds < 5000) { Thread.Sleep(50); }
         }
     }
@@ -158,7 +158,7 @@ public unsafe class NetworkTests
         waitForFreePort();
         using var server = new Server();
         using var udp = new UdpClient();
-        udp.Connect("127.0.0.1", 1337);
+        udp.Connect("127.0.0.1", Server.port);
         // the client's 20th action, alone in the packet: the packets with the first 19 were lost
         var packet = new ClientToServerPacket { packetType = PacketType.ClientToServer, actionsSentCount = 20 };
         packet[0] = new BuyItemData { itemToBuy = InventoryItemPrototypeId.Obtainium };

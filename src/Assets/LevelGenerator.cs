@@ -44,20 +44,20 @@ public class LevelGenerator : MonoBehaviour
                     transform);
                 chunk.gameObject.name = "chunk_" + y + "_" + x;
 
-                var sector = new Sector();
+                var sectorStruct = new Sector();
 
-                sector.sector = chunk;
+                sectorStruct.sector = chunk;
                 var machineLocations = chunk.transform.Find("MachineLocations");
                 for (int t = 0; t < machineLocations.childCount; ++t)
                 {
-                    sector.machineSpawnPoints.Add(new PositionAndRotation()
+                    sectorStruct.machineSpawnPoints.Add(new PositionAndRotation()
                     {
                         position = machineLocations.GetChild(t).position,
                         eulerRotation = machineLocations.GetChild(t).eulerAngles,
                     });
                 }
 
-                sectorGrid.set(y, x, sector);
+                sectorGrid.set(y, x, sectorStruct);
 
                 var realSideN = (Direction)((0 + rotStep) % 4);
                 var realSideS = (Direction)((2 + rotStep) % 4);

@@ -35,9 +35,9 @@ public class LocationDisplayElement : VisualElement {
     public LocationDisplayElement() {
         lastChangedTime = -1f;
 
-        var locationLabel = new Label() { name = "location" };
-        locationLabel.AddToClassList("hudtext-large");
-        Add(locationLabel);
+        var title = new Label() { name = "location" };
+        title.AddToClassList("hudtext-large");
+        Add(title);
 
         Add(new Label() { name = "sub-location" });
     }
