@@ -239,7 +239,7 @@ public class PlatformInteraction : InteractionMode
                 {
                     result.endIdentifier = new PlatformPointNetworkIdentifier(targetPlatformBehaviour.propHandle.p);
                     Vector3 position = result.endIdentifier.getPosition(world);
-                    if (position == Utils.INVALID_VECTOR3 || (position - result.start).sqrMagnitude > 225f)
+                    if (position == Utils.INVALID_VECTOR3 || (position - result.start).sqrMagnitude > maxSegmentLength * maxSegmentLength)
                     {
                         result.endIdentifier = PlatformPointNetworkIdentifier.INVALID;
                     }

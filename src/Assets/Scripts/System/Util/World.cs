@@ -7,11 +7,11 @@ public struct ConnectionPoint
     SlabHeader slabHeader;
     public ConnectionPointType connectionType;
     public PipeType pipeType;
-    FluidPrototypeId fe;
+    FluidPrototypeId _staticItemType;
     public FluidPrototypeId staticItemType
     {
-        readonly get => fe;
-        private set => fe = value;
+        readonly get => _staticItemType;
+        private set => _staticItemType = value;
     }
 
     public void setStaticItemType(World world, FluidPrototypeId type)
